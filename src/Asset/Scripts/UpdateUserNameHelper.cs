@@ -1,0 +1,31 @@
+using UnityEngine;
+using MyLib;
+using System;
+
+public class UpdateUserNameHelper : HttpManagerListener
+{
+    private OnFinishUpdateUserNameEventListener mListener;
+    private string mUserName;
+    
+    public void UpdateUserName(MonoBehaviour mono, string uid, string userName, OnFinishUpdateUserNameEventListener listener)
+    {
+        mListener = listener;
+        mUserName = userName;
+        var encUserName = Uri.EscapeDataString(userName);
+        var url = string.Format(Define.SERVER_URL_UPDATE_USERNAME_FORMAT, uid, encUserName);
+        HttpManager.GetAsciiData(mono, url, this);
+    }
+    
+    public void OnHttpGetAsciiData(string data)
+    {
+        if (string.IsNullOrEmpty(data)){
+            mListener.OnFinishUpdateUserName(mUserName);
+        } else {
+            mListener.OnErrorUpdateUserName(data);
+        }
+    }
+    
+    public void OnHttpGetBinaryData(byte[] data)
+    {
+    }
+}

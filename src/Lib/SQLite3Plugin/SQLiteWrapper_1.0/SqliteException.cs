@@ -1,0 +1,8 @@
+using System;
+
+public class SqliteException : Exception
+{
+    public SqliteException(string message) : base(message)
+    {
+    }
+}
