@@ -3,6 +3,9 @@
 /// </summary>
 public static class BattleUtil
 {
+	public const int BATTLE_NOW_FLG_OFF = 0;
+	public const int BATTLE_NOW_FLG_QUEST = 1;
+	public const int BATTLE_NOW_FLG_SOUL_CATCH = 2;
 
 	/// <summary>
 	/// 宝箱リストのテキストを取得する.

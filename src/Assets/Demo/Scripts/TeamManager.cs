@@ -125,7 +125,7 @@ public class TeamManager {
 			searchMapBackward = searchMapBackwardBtm;
 		}
 
-		TargetId targetId = action.GetTargetId ();
+		TargetId targetId = (TargetId)action.GetTargetId ();
 		switch (targetId) {
 		case TargetId.SINGLE_FORWARD:
 			PassActionLogic1 (searchMapForward, action);

@@ -97,7 +97,7 @@ public abstract class AbstractQuestBattleController : AbstractBattleSceneControl
             {
                 Treasure item = list[i];
 
-                TextManager.KEY key = (TextManager.KEY)textTable.SelectFromPrimaryKey(itemTable.SelectFromPrimaryKey(item.itemId).nameId).define;
+                string key = textTable.SelectFromPrimaryKey(itemTable.SelectFromPrimaryKey(item.itemId).nameId).define;
 
                 sb.Append(Define.ENTER);
                 sb.Append(Define.SPACE).Append(Define.HYPHEN).Append(Define.SPACE);
@@ -138,6 +138,10 @@ public abstract class AbstractQuestBattleController : AbstractBattleSceneControl
 
         return msg;
     }
+
+    protected const int TABLE_PARTY = 0;
+    protected const int TABLE_ENEMY = 1;
+    protected const int TABLE_TREASURE = 2;
 
     /* テーブルビュー表示の切り替え */
     protected void SetVisibleTable(int kind)

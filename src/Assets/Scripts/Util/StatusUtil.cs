@@ -819,7 +819,7 @@ public static class StatusUtil {
 		return retList;
 	}
 
-	public static void CheckAndAddItem(int itemId,int itemLevel,int itemNum,int itemKindFlg,string enchantIds,string enchantLevels){
+	public static void CheckAndAddItem(int itemId,int itemLevel,int itemNum,int itemKindFlg,string enchantIds = "",string enchantLevels = ""){
 		MyDatabase db = MyDatabase.Instance;
 		ItemCaptureTable itemCaptureTable = db.GetItemCaptureTable();
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using GameDataEditor;
 
 public class TacticsPositionButtonController : FadeHighlightController {
 	/// <summary>

@@ -1,7 +1,7 @@
 using UnityEngine;
 using MyLib;
 using System.IO;
-using UserData;
+using static UserData;
 
 public class DataTakeoverHelper : HttpManagerListener, HttpPushEventListener
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using MyLib;
-using TABLE;
 
 public class EnchantChangeDialogBuilder
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using TABLE;
 using MyLib;
 using UnityEngine.Events;
 using System.Text;

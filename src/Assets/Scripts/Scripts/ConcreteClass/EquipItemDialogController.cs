@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using TABLE;
 using MyLib;
 using UnityEngine.UI;
 using UnityEngine.Events;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using TABLE;
 using System.Text;
 using System.Collections.Generic;
 using MyLib;

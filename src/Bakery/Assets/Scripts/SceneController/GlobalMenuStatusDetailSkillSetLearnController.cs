@@ -7,7 +7,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using MyLib;
-using Master = MyLib.MyDatabase;
+using Master = MyDatabase;
 
 /**
  * ステータス詳細画面のスキルセット＞スキル習得コントローラ

@@ -7,7 +7,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using MyLib;
-using Master = MyLib.MyDatabase;
+using Master = MyDatabase;
 
 /**
  * メニュー画面＞作戦＞敵図鑑コントローラ

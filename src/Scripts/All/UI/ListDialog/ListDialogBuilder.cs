@@ -40,7 +40,7 @@ public class ListDialogBuilder {
 		mHeight = height;
 	}
 
-	public void SetListItemArray(string[] itemArray) {
+	public void SetListItemArray(params string[] itemArray) {
 		mItemArray = itemArray;
 	}
 

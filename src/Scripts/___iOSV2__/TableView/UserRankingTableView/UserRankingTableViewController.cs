@@ -1,4 +1,3 @@
-using GameDataEditor;
 using MyLib;
 using UnityEngine;
 using UnityEngine.UI;

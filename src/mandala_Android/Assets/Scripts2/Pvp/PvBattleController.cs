@@ -360,7 +360,7 @@ public class PvBattleController : AbstractQuestBattleController, OnFooterPanelBu
 			isPartyFirst = IsPartyFirst();
 		}
 
-		SetVisibleTable(POWER_SIDE.PARTY);
+		SetVisibleTable((int)POWER_SIDE.PARTY);
 
 		BgmManager.PlayBgm(Define.BGM_BATTLE_2);
 
@@ -774,18 +774,18 @@ public class PvBattleController : AbstractQuestBattleController, OnFooterPanelBu
 
 	public void OnClickPartyStatusButton() {
 		Log.I("PvBattleController#OnClickPartyStatusButton");
-		SetVisibleTable(POWER_SIDE.PARTY);
+		SetVisibleTable((int)POWER_SIDE.PARTY);
 	}
 
 	public void OnClickEnemyStatusButton() {
 		Log.I("PvBattleController#OnClickEnemyStatusButton");
-		SetVisibleTable(POWER_SIDE.ENEMY);
+		SetVisibleTable((int)POWER_SIDE.ENEMY);
 	}
 
 	public void OnClickTreasureButton() {
 		Log.I("PvBattleController#OnClickTreasureButton");
 		UpdateTreasureBoradMessage();
-		SetVisibleTable(POWER_SIDE.TREASURE);
+		SetVisibleTable((int)POWER_SIDE.TREASURE);
 	}
 
 	public void OnChangeNextAction(QUEST_NEXT_ACTION nextAction) {

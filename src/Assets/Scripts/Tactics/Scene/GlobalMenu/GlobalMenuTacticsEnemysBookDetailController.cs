@@ -1,9 +1,4 @@
-using JsonFx.Json;
-using JsonFx.Serialization;
-using JsonFx.Serialization.Resolvers;
 using MyLib;
-using MyLib.MyPurchasinIap;
-using MyLib.EasyApi;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;

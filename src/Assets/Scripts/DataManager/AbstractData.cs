@@ -1,0 +1,5 @@
+/**
+データベースのデータクラスのインターフェース.
+*/
+public interface AbstractData {
+}

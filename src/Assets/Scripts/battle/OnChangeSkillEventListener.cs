@@ -1,0 +1,9 @@
+/// <summary>
+/// スキル変更のイベントリスナー
+/// </summary>
+public interface OnChangeSkillEventListener {
+	/// <summary>
+	/// スキルが変わったときに呼ばれる
+	/// </summary>
+	void OnSkillChanged();
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// ツイートボタン領域のイベントリスナー
+/// </summary>
+public interface TweetButtonAreaEventListener {
+	/// <summary>
+	/// 押されたときに呼ばれる
+	/// </summary>
+	void OnPointerDown();
+}

@@ -1,0 +1,5 @@
+/// <summary>
+/// ヘッダーのイベントリスナー
+/// </summary>
+public interface HeaderEventListener {
+}

@@ -1,0 +1,16 @@
+// Stand-in for Unity's UnityEngine.Debug (engine stand-in): writes to standard error.
+using System;
+
+namespace UnityEngine
+{
+	public class Debug
+	{
+		public static void Log(object message) { Console.Error.WriteLine(message); }
+		public static void Log(object message, Object context) { Console.Error.WriteLine(message); }
+		public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
+		public static void LogWarning(object message, Object context) { LogWarning(message); }
+		public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
+		public static void LogError(object message, Object context) { LogError(message); }
+		public static void LogException(Exception exception) { StandIn.Engine.ReportException(exception); }
+	}
+}
