@@ -14,6 +14,9 @@ public static class SceneTable
 		Runner.ArrayLengths["ItemSpecWindowController.mERegists"] = 7;			// 属性レジスト 7 つ
 		Runner.ArrayLengths["ItemSpecWindowController.mARegists"] = 7;			// 状態レジスト 7 つ
 
-		// 抽象型のフィールドの実体 ("宣言している型.フィールド" または抽象型の名前)
+		// 抽象型のフィールドの実体、または参照先が持つコンポーネント ("型.フィールド" または抽象型の名前)
+		Runner.ConcreteTypes["PartyBaseController.mImage"] = typeof(PartyCharacterAnimationController);
+		Runner.ConcreteTypes["PlayerEnemyBaseController.mImage"] = typeof(PartyCharacterAnimationController);
+		Runner.ConcreteTypes["EnemyBaseController.mImage"] = typeof(EnemyCharacterAnimationController);
 	}
 }

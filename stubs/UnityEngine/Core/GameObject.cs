@@ -54,6 +54,7 @@ namespace UnityEngine
 		{
 			foreach (Component c in mComponents)
 				if (type.IsInstanceOfType(c) && !c.mDestroyed) return c;
+			if (typeof(Component).IsAssignableFrom(type) && type.IsAbstract) type = StandIn.SerializedFields.Concrete(type, null) ?? type;
 			if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface && !type.ContainsGenericParameters)
 				return AddComponent(type);
 			return null;

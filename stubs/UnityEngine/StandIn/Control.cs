@@ -1,4 +1,4 @@
-// A numbered control on the screen (engine stand-in's driving API).
+// Stand-in driving API (engine stand-in): a numbered control on the screen.
 namespace UnityEngine.StandIn
 {
 	public class Control

@@ -1,4 +1,4 @@
-// Drives the engine stand-in like the Unity player and a finger would (engine stand-in's driving API).
+// Stand-in driving API (engine stand-in): runs frames and presses controls like the Unity player and a finger would.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine.StandIn
@@ -31,6 +32,7 @@ namespace UnityEngine.StandIn
 				{
 					Type ft = f.FieldType;
 					string key = f.DeclaringType.Name + "." + f.Name;
+					if (Runner.ConcreteTypes.ContainsKey(type.Name + "." + f.Name) || Runner.ArrayLengths.ContainsKey(type.Name + "." + f.Name)) key = type.Name + "." + f.Name;
 					if (IsReference(ft))
 					{
 						if (f.GetValue(c) as Object == null) f.SetValue(c, Ancestor(ft) ?? Make(c.transform, ChildName(f.Name), ft, key));
@@ -88,16 +90,40 @@ namespace UnityEngine.StandIn
 			return field.TrimStart('_');
 		}
 
+		// 抽象型の実体: 表 (rule 5) にあればそれ、なければ読み込み済みアセンブリで唯一の具象サブクラス
+		internal static Type Concrete(Type type, string key)
+		{
+			Type concrete;
+			if ((key != null && Runner.ConcreteTypes.TryGetValue(key, out concrete)) || Runner.ConcreteTypes.TryGetValue(type.Name, out concrete)) return concrete;
+			if (!sUniqueSubclass.TryGetValue(type, out concrete))
+			{
+				var found = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => { try { return a.GetTypes(); } catch { return new Type[0]; } })
+					.Where(t => !t.IsAbstract && !t.ContainsGenericParameters && type.IsAssignableFrom(t)).Take(2).ToList();
+				concrete = found.Count == 1 ? found[0] : null;
+				sUniqueSubclass[type] = concrete;
+			}
+			return concrete;
+		}
+		static readonly Dictionary<Type, Type> sUniqueSubclass = new Dictionary<Type, Type>();
+
 		static Object Make(Transform parent, string name, Type type, string key)
 		{
 			if (type.IsAbstract)
 			{
-				Type concrete;
-				if (!Runner.ConcreteTypes.TryGetValue(key, out concrete) && !Runner.ConcreteTypes.TryGetValue(type.Name, out concrete)) return null;
-				type = concrete;
+				type = Concrete(type, key);
+				if (type == null) return null;
+			}
+			// mPrefabXxx はシーンの外のプレハブ: Resources のプレハブと同じひな形 (rule 4)
+			if (name.StartsWith("Prefab") && name.Length > 6)
+			{
+				GameObject asset = (GameObject)Resources.Load(name.Substring(6), typeof(GameObject));
+				return type == typeof(GameObject) ? (Object)asset : asset.GetComponent(type);
 			}
 			GameObject go = new GameObject(name, false);
 			go.transform.SetParent(parent, false);
+			// 表 (rule 5) がこの参照先の持つコンポーネントを言うとき
+			Type held;
+			if (Runner.ConcreteTypes.TryGetValue(key, out held) && held != type) go.GetComponent(held);
 			if (type == typeof(GameObject)) return go;
 			return go.GetComponent(type);
 		}

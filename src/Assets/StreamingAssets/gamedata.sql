@@ -1,0 +1,1778 @@
+-- gamedata.db のマスタ（sqlite3 gamedata.db < gamedata.sql で生成）
+-- 列の並びは各テーブルクラスの Update() が書く順。文字列は TEXT、bool は INTEGER 0/1。
+PRAGMA foreign_keys=OFF;
+BEGIN TRANSACTION;
+
+-- INFERRED (class missing)
+CREATE TABLE "AddStateMaster" (
+  "id" INTEGER PRIMARY KEY,
+  "nameId" INTEGER NOT NULL DEFAULT 0,
+  "iconId" INTEGER NOT NULL DEFAULT 0,
+  "isBuff" INTEGER NOT NULL DEFAULT 0  -- bool 0/1
+);
+-- INFERRED (class missing)
+CREATE TABLE "BattleDamageMaster" (
+  "id" INTEGER PRIMARY KEY,
+  "kindId" INTEGER NOT NULL DEFAULT 0,
+  "elementsId" INTEGER NOT NULL DEFAULT 0,
+  "damageRate" INTEGER NOT NULL DEFAULT 0,
+  "fixDamage" INTEGER NOT NULL DEFAULT 0,
+  "attackNum" INTEGER NOT NULL DEFAULT 0,
+  "addHitRate" INTEGER NOT NULL DEFAULT 0,
+  "addCriticalRate" INTEGER NOT NULL DEFAULT 0,
+  "specialTargetCoefOne" INTEGER NOT NULL DEFAULT 0,
+  "specialTargetCoefTwo" INTEGER NOT NULL DEFAULT 0,
+  "specialTargetCoefThree" INTEGER NOT NULL DEFAULT 0
+);
+-- INFERRED (class missing)
+CREATE TABLE "BattleEffectMaster" (
+  "id" INTEGER PRIMARY KEY,
+  "kindFlg" INTEGER NOT NULL DEFAULT 0,  -- bool 0/1
+  "addStateId" INTEGER NOT NULL DEFAULT 0,
+  "effectTrun" INTEGER NOT NULL DEFAULT 0,
+  "hp" INTEGER NOT NULL DEFAULT 0,
+  "str" INTEGER NOT NULL DEFAULT 0,
+  "vit" INTEGER NOT NULL DEFAULT 0,
+  "intl" INTEGER NOT NULL DEFAULT 0,
+  "agi" INTEGER NOT NULL DEFAULT 0,
+  "dex" INTEGER NOT NULL DEFAULT 0,
+  "luk" INTEGER NOT NULL DEFAULT 0,
+  "fireRes" INTEGER NOT NULL DEFAULT 0,
+  "waterRes" INTEGER NOT NULL DEFAULT 0,
+  "thunderRes" INTEGER NOT NULL DEFAULT 0,
+  "windRes" INTEGER NOT NULL DEFAULT 0,
+  "earthRes" INTEGER NOT NULL DEFAULT 0,
+  "lightRes" INTEGER NOT NULL DEFAULT 0,
+  "darkRes" INTEGER NOT NULL DEFAULT 0,
+  "poisonRes" INTEGER NOT NULL DEFAULT 0,
+  "paralysisRes" INTEGER NOT NULL DEFAULT 0,
+  "blindRes" INTEGER NOT NULL DEFAULT 0,
+  "sleepRes" INTEGER NOT NULL DEFAULT 0,
+  "panicRes" INTEGER NOT NULL DEFAULT 0,
+  "silentRes" INTEGER NOT NULL DEFAULT 0,
+  "deathRes" INTEGER NOT NULL DEFAULT 0,
+  "avoidRate" INTEGER NOT NULL DEFAULT 0,
+  "counterRate" INTEGER NOT NULL DEFAULT 0,
+  "magicAvoidRate" INTEGER NOT NULL DEFAULT 0,
+  "magicCounterRate" INTEGER NOT NULL DEFAULT 0,
+  "criticalRate" INTEGER NOT NULL DEFAULT 0,
+  "specialTargetCoefOne" INTEGER NOT NULL DEFAULT 0,
+  "specialTargetCoefTwo" INTEGER NOT NULL DEFAULT 0,
+  "specialTargetCoefThree" INTEGER NOT NULL DEFAULT 0
+);
+CREATE TABLE "BattleStatusCapture" (
+  "id" INTEGER NOT NULL DEFAULT 0,
+  "side" INTEGER NOT NULL DEFAULT 0,
+  "orgPositionId" INTEGER NOT NULL DEFAULT 0,
+  "realPositionId" INTEGER NOT NULL DEFAULT 0,
+  "realHp" INTEGER NOT NULL DEFAULT 0,
+  "realBuffKinds" TEXT NOT NULL DEFAULT '',
+  "realBuffIds" TEXT NOT NULL DEFAULT '',
+  "realBuffAddStateIds" TEXT NOT NULL DEFAULT '',
+  "realBuffFlags" TEXT NOT NULL DEFAULT '',
+  "realBuffMaxTurns" TEXT NOT NULL DEFAULT '',
+  "realBuffElapsedTurns" TEXT NOT NULL DEFAULT '',
+  "activeSkillIds" TEXT NOT NULL DEFAULT '',
+  "activeSkillLevels" TEXT NOT NULL DEFAULT '',
+  PRIMARY KEY (side, realPositionId)
+);
+CREATE TABLE "BgmMaster" (
+  "id" INTEGER PRIMARY KEY,
+  "nameId" INTEGER NOT NULL DEFAULT 0,
+  "creditId" INTEGER NOT NULL DEFAULT 0,
+  "bgmNameId" INTEGER NOT NULL DEFAULT 0,
+  "loopFlg" INTEGER NOT NULL DEFAULT 0  -- bool 0/1
+);
+CREATE TABLE "DungeonCapture" (
+  "id" INTEGER PRIMARY KEY,
+  "releaseFlg" INTEGER NOT NULL DEFAULT 0,  -- bool 0/1
+  "clearNum" INTEGER NOT NULL DEFAULT 0,
+  "failedNum" INTEGER NOT NULL DEFAULT 0
+);
+CREATE TABLE "DungeonMaster" (
+  "id" INTEGER PRIMARY KEY,
+  "kindId" INTEGER NOT NULL DEFAULT 0,
+  "nameId" INTEGER NOT NULL DEFAULT 0,
+  "descriptionId" INTEGER NOT NULL DEFAULT 0,
+  "bgmId" INTEGER NOT NULL DEFAULT 0,
+  "floorNum" INTEGER NOT NULL DEFAULT 0,
+  "restNum" INTEGER NOT NULL DEFAULT 0,
+  "dropItemRanks" TEXT NOT NULL DEFAULT '',
+  "dropItemRate" INTEGER NOT NULL DEFAULT 0,
+  "dropItemLevelRange" TEXT NOT NULL DEFAULT ''
+);
+CREATE TABLE "DungeonSpecialMaster" (
+  "id" INTEGER PRIMARY KEY,
+  "value" INTEGER NOT NULL DEFAULT 0
+);
+CREATE TABLE "ElementsMaster" (
+  "id" INTEGER PRIMARY KEY,
+  "nameId" INTEGER NOT NULL DEFAULT 0,
+  "descriptionId" INTEGER NOT NULL DEFAULT 0,
+  "iconId" INTEGER NOT NULL DEFAULT 0
+);
+CREATE TABLE "EnchantMaster" (
+  "id" INTEGER PRIMARY KEY,
+  "nameId" INTEGER NOT NULL DEFAULT 0,
+  "descriptionId" INTEGER NOT NULL DEFAULT 0,
+  "iconId" INTEGER NOT NULL DEFAULT 0,
+  "weight" INTEGER NOT NULL DEFAULT 0
+);
+CREATE TABLE "EnemyCapture" (
+  "id" INTEGER PRIMARY KEY,
+  "releaseLevel" INTEGER NOT NULL DEFAULT 0
+);
+CREATE TABLE "EnemyMaster" (
+  "id" INTEGER PRIMARY KEY,
+  "nameId" INTEGER NOT NULL DEFAULT 0,
+  "descriptionId" INTEGER NOT NULL DEFAULT 0,
+  "iconId" INTEGER NOT NULL DEFAULT 0,
+  "raceId" INTEGER NOT NULL DEFAULT 0,
+  "jobId" INTEGER NOT NULL DEFAULT 0,
+  "hp" INTEGER NOT NULL DEFAULT 0,
+  "str" INTEGER NOT NULL DEFAULT 0,
+  "vit" INTEGER NOT NULL DEFAULT 0,
+  "intl" INTEGER NOT NULL DEFAULT 0,
+  "agi" INTEGER NOT NULL DEFAULT 0,
+  "dex" INTEGER NOT NULL DEFAULT 0,
+  "luk" INTEGER NOT NULL DEFAULT 0,
+  "fireRes" INTEGER NOT NULL DEFAULT 0,
+  "waterRes" INTEGER NOT NULL DEFAULT 0,
+  "thunderRes" INTEGER NOT NULL DEFAULT 0,
+  "windRes" INTEGER NOT NULL DEFAULT 0,
+  "earthRes" INTEGER NOT NULL DEFAULT 0,
+  "lightRes" INTEGER NOT NULL DEFAULT 0,
+  "darkRes" INTEGER NOT NULL DEFAULT 0,
+  "poisonRes" INTEGER NOT NULL DEFAULT 0,
+  "paralysisRes" INTEGER NOT NULL DEFAULT 0,
+  "blindRes" INTEGER NOT NULL DEFAULT 0,
+  "sleepRes" INTEGER NOT NULL DEFAULT 0,
+  "panicRes" INTEGER NOT NULL DEFAULT 0,
+  "silentRes" INTEGER NOT NULL DEFAULT 0,
+  "deathRes" INTEGER NOT NULL DEFAULT 0,
+  "avoidRate" INTEGER NOT NULL DEFAULT 0,
+  "counterRate" INTEGER NOT NULL DEFAULT 0,
+  "magicAvoidRate" INTEGER NOT NULL DEFAULT 0,
+  "magicCounterRate" INTEGER NOT NULL DEFAULT 0,
+  "criticalRate" INTEGER NOT NULL DEFAULT 0,
+  "activeSkillIds" TEXT NOT NULL DEFAULT '',
+  "activeSkillLevels" TEXT NOT NULL DEFAULT '',
+  "passiveSkillIds" TEXT NOT NULL DEFAULT '',
+  "passiveSkillLevels" TEXT NOT NULL DEFAULT '',
+  "haveExp" INTEGER NOT NULL DEFAULT 0
+);
+CREATE TABLE "EnemyTempleteMaster" (
+  "id" INTEGER PRIMARY KEY,
+  "dungeonId" INTEGER NOT NULL DEFAULT 0,
+  "bossFlg" INTEGER NOT NULL DEFAULT 0,  -- bool 0/1
+  "enemyIds" TEXT NOT NULL DEFAULT '',
+  "positionIds" TEXT NOT NULL DEFAULT ''
+);
+CREATE TABLE "GrowupJobMaster" (
+  "id" INTEGER PRIMARY KEY,
+  "hp" INTEGER NOT NULL DEFAULT 0,
+  "str" INTEGER NOT NULL DEFAULT 0,
+  "vit" INTEGER NOT NULL DEFAULT 0,
+  "intl" INTEGER NOT NULL DEFAULT 0,
+  "agi" INTEGER NOT NULL DEFAULT 0,
+  "dex" INTEGER NOT NULL DEFAULT 0,
+  "luk" INTEGER NOT NULL DEFAULT 0
+);
+CREATE TABLE "GrowupRaceMaster" (
+  "id" INTEGER PRIMARY KEY,
+  "hp" INTEGER NOT NULL DEFAULT 0,
+  "str" INTEGER NOT NULL DEFAULT 0,
+  "vit" INTEGER NOT NULL DEFAULT 0,
+  "intl" INTEGER NOT NULL DEFAULT 0,
+  "agi" INTEGER NOT NULL DEFAULT 0,
+  "dex" INTEGER NOT NULL DEFAULT 0,
+  "luk" INTEGER NOT NULL DEFAULT 0
+);
+CREATE TABLE "HelpMaster" (
+  "id" INTEGER PRIMARY KEY,
+  "kindId" INTEGER NOT NULL DEFAULT 0,
+  "nameId" INTEGER NOT NULL DEFAULT 0,
+  "descriptionId" INTEGER NOT NULL DEFAULT 0
+);
+CREATE TABLE "ItemCapture" (
+  "id" INTEGER PRIMARY KEY,
+  "itemId" INTEGER NOT NULL DEFAULT 0,
+  "level" INTEGER NOT NULL DEFAULT 0,
+  "num" INTEGER NOT NULL DEFAULT 0,
+  "equipmentId" INTEGER NOT NULL DEFAULT 0,
+  "equipmentPartsId" INTEGER NOT NULL DEFAULT 0,
+  "enchantIds" TEXT NOT NULL DEFAULT '',
+  "enchantLevels" TEXT NOT NULL DEFAULT '',
+  "lockFlg" INTEGER NOT NULL DEFAULT 0  -- bool 0/1
+);
+CREATE TABLE "ItemMaster" (
+  "id" INTEGER PRIMARY KEY,
+  "nameId" INTEGER NOT NULL DEFAULT 0,
+  "descriptionId" INTEGER NOT NULL DEFAULT 0,
+  "iconId" INTEGER NOT NULL DEFAULT 0,
+  "rank" INTEGER NOT NULL DEFAULT 0,
+  "maxLevel" INTEGER NOT NULL DEFAULT 0,
+  "partsId" INTEGER NOT NULL DEFAULT 0,
+  "itemKindFlg" INTEGER NOT NULL DEFAULT 0,
+  "value" INTEGER NOT NULL DEFAULT 0,
+  "sellableFlg" INTEGER NOT NULL DEFAULT 0,  -- bool 0/1
+  "refineableFlg" INTEGER NOT NULL DEFAULT 0,  -- bool 0/1
+  "weightFlg" INTEGER NOT NULL DEFAULT 0,
+  "twoHandedFlag" INTEGER NOT NULL DEFAULT 0,  -- bool 0/1
+  "rareFlg" INTEGER NOT NULL DEFAULT 0  -- bool 0/1
+);
+CREATE TABLE "ItemShopCapture" (
+  "id" INTEGER PRIMARY KEY,
+  "num" INTEGER NOT NULL DEFAULT 0
+);
+CREATE TABLE "ItemSpecMaster" (
+  "id" INTEGER NOT NULL DEFAULT 0,
+  "level" INTEGER NOT NULL DEFAULT 0,
+  "elementsId" INTEGER NOT NULL DEFAULT 0,
+  "hp" INTEGER NOT NULL DEFAULT 0,
+  "str" INTEGER NOT NULL DEFAULT 0,
+  "vit" INTEGER NOT NULL DEFAULT 0,
+  "intl" INTEGER NOT NULL DEFAULT 0,
+  "agi" INTEGER NOT NULL DEFAULT 0,
+  "dex" INTEGER NOT NULL DEFAULT 0,
+  "luk" INTEGER NOT NULL DEFAULT 0,
+  "fireRes" INTEGER NOT NULL DEFAULT 0,
+  "waterRes" INTEGER NOT NULL DEFAULT 0,
+  "thunderRes" INTEGER NOT NULL DEFAULT 0,
+  "windRes" INTEGER NOT NULL DEFAULT 0,
+  "earthRes" INTEGER NOT NULL DEFAULT 0,
+  "lightRes" INTEGER NOT NULL DEFAULT 0,
+  "darkRes" INTEGER NOT NULL DEFAULT 0,
+  "poisonRes" INTEGER NOT NULL DEFAULT 0,
+  "paralysisRes" INTEGER NOT NULL DEFAULT 0,
+  "blindRes" INTEGER NOT NULL DEFAULT 0,
+  "sleepRes" INTEGER NOT NULL DEFAULT 0,
+  "panicRes" INTEGER NOT NULL DEFAULT 0,
+  "silentRes" INTEGER NOT NULL DEFAULT 0,
+  "deathRes" INTEGER NOT NULL DEFAULT 0,
+  "avoidRate" INTEGER NOT NULL DEFAULT 0,
+  "counterRate" INTEGER NOT NULL DEFAULT 0,
+  "magicAvoidRate" INTEGER NOT NULL DEFAULT 0,
+  "magicCounterRate" INTEGER NOT NULL DEFAULT 0,
+  "criticalRate" INTEGER NOT NULL DEFAULT 0,
+  "activeSkillIds" TEXT NOT NULL DEFAULT '',
+  "activeSkillLevels" TEXT NOT NULL DEFAULT '',
+  "passiveSkilIds" TEXT NOT NULL DEFAULT '',
+  "passiveSkilLevels" TEXT NOT NULL DEFAULT '',
+  "specialTargetCoefOne" INTEGER NOT NULL DEFAULT 0,
+  "specialTargetCoefTwo" INTEGER NOT NULL DEFAULT 0,
+  "specialTargetCoefThree" INTEGER NOT NULL DEFAULT 0,
+  PRIMARY KEY (id, level)
+);
+CREATE TABLE "JobMaster" (
+  "id" INTEGER PRIMARY KEY,
+  "nameId" INTEGER NOT NULL DEFAULT 0,
+  "descriptionId" INTEGER NOT NULL DEFAULT 0,
+  "iconId" INTEGER NOT NULL DEFAULT 0,
+  "hp" INTEGER NOT NULL DEFAULT 0,
+  "str" INTEGER NOT NULL DEFAULT 0,
+  "vit" INTEGER NOT NULL DEFAULT 0,
+  "intl" INTEGER NOT NULL DEFAULT 0,
+  "agi" INTEGER NOT NULL DEFAULT 0,
+  "dex" INTEGER NOT NULL DEFAULT 0,
+  "luk" INTEGER NOT NULL DEFAULT 0,
+  "fireRes" INTEGER NOT NULL DEFAULT 0,
+  "waterRes" INTEGER NOT NULL DEFAULT 0,
+  "thunderRes" INTEGER NOT NULL DEFAULT 0,
+  "windRes" INTEGER NOT NULL DEFAULT 0,
+  "earthRes" INTEGER NOT NULL DEFAULT 0,
+  "lightRes" INTEGER NOT NULL DEFAULT 0,
+  "darkRes" INTEGER NOT NULL DEFAULT 0,
+  "poisonRes" INTEGER NOT NULL DEFAULT 0,
+  "paralysisRes" INTEGER NOT NULL DEFAULT 0,
+  "blindRes" INTEGER NOT NULL DEFAULT 0,
+  "sleepRes" INTEGER NOT NULL DEFAULT 0,
+  "panicRes" INTEGER NOT NULL DEFAULT 0,
+  "silentRes" INTEGER NOT NULL DEFAULT 0,
+  "deathRes" INTEGER NOT NULL DEFAULT 0,
+  "avoidRate" INTEGER NOT NULL DEFAULT 0,
+  "counterRate" INTEGER NOT NULL DEFAULT 0,
+  "magicAvoidRate" INTEGER NOT NULL DEFAULT 0,
+  "magicCounterRate" INTEGER NOT NULL DEFAULT 0,
+  "criticalRate" INTEGER NOT NULL DEFAULT 0,
+  "equipableItemKindIds1" TEXT NOT NULL DEFAULT '',
+  "equipableItemKindIds2" TEXT NOT NULL DEFAULT '',
+  "equipableItemKindIds3" TEXT NOT NULL DEFAULT '',
+  "equipableItemKindIds4" TEXT NOT NULL DEFAULT '',
+  "equipableItemKindIds5" TEXT NOT NULL DEFAULT ''
+);
+CREATE TABLE "MedalShopMaster" (
+  "id" INTEGER PRIMARY KEY,
+  "level" INTEGER NOT NULL DEFAULT 0,
+  "num" INTEGER NOT NULL DEFAULT 0,
+  "value" INTEGER NOT NULL DEFAULT 0
+);
+CREATE TABLE "NormalShopMaster" (
+  "id" INTEGER PRIMARY KEY,
+  "level" INTEGER NOT NULL DEFAULT 0,
+  "num" INTEGER NOT NULL DEFAULT 0
+);
+CREATE TABLE "OmakeDungeonBonusCapture" (
+  "id" INTEGER PRIMARY KEY,
+  "remainderTurn" INTEGER NOT NULL DEFAULT 0,
+  "restNum" INTEGER NOT NULL DEFAULT 0,
+  "firstHeal" INTEGER NOT NULL DEFAULT 0,
+  "enemyMaxHp" INTEGER NOT NULL DEFAULT 0,
+  "returnExp" INTEGER NOT NULL DEFAULT 0,
+  "hp" INTEGER NOT NULL DEFAULT 0,
+  "str" INTEGER NOT NULL DEFAULT 0,
+  "vit" INTEGER NOT NULL DEFAULT 0,
+  "intl" INTEGER NOT NULL DEFAULT 0,
+  "agi" INTEGER NOT NULL DEFAULT 0,
+  "dex" INTEGER NOT NULL DEFAULT 0,
+  "luk" INTEGER NOT NULL DEFAULT 0,
+  "fireRes" INTEGER NOT NULL DEFAULT 0,
+  "waterRes" INTEGER NOT NULL DEFAULT 0,
+  "thunderRes" INTEGER NOT NULL DEFAULT 0,
+  "windRes" INTEGER NOT NULL DEFAULT 0,
+  "earthRes" INTEGER NOT NULL DEFAULT 0,
+  "lightRes" INTEGER NOT NULL DEFAULT 0,
+  "darkRes" INTEGER NOT NULL DEFAULT 0,
+  "poisonRes" INTEGER NOT NULL DEFAULT 0,
+  "paralysisRes" INTEGER NOT NULL DEFAULT 0,
+  "blindRes" INTEGER NOT NULL DEFAULT 0,
+  "sleepRes" INTEGER NOT NULL DEFAULT 0,
+  "panicRes" INTEGER NOT NULL DEFAULT 0,
+  "silentRes" INTEGER NOT NULL DEFAULT 0,
+  "deathRes" INTEGER NOT NULL DEFAULT 0
+);
+CREATE TABLE "PartyCapture" (
+  "id" INTEGER PRIMARY KEY,
+  "name" TEXT NOT NULL DEFAULT '',
+  "sexId" INTEGER NOT NULL DEFAULT 0,
+  "raceId" INTEGER NOT NULL DEFAULT 0,
+  "jobId" INTEGER NOT NULL DEFAULT 0,
+  "level" INTEGER NOT NULL DEFAULT 0,
+  "soulPoint" INTEGER NOT NULL DEFAULT 0,
+  "positionId" INTEGER NOT NULL DEFAULT 0,
+  "deadFlg" INTEGER NOT NULL DEFAULT 0,  -- bool 0/1
+  "activeSkillIds" TEXT NOT NULL DEFAULT ''
+);
+CREATE TABLE "PartySpecialCapture" (
+  "id" INTEGER PRIMARY KEY,
+  "level" INTEGER NOT NULL DEFAULT 0,
+  "activeSkillIds" TEXT NOT NULL DEFAULT ''
+);
+CREATE TABLE "PurchaseMaster" (
+  "id" INTEGER PRIMARY KEY,
+  "nameId" INTEGER NOT NULL DEFAULT 0,
+  "num" INTEGER NOT NULL DEFAULT 0,
+  "balance" INTEGER NOT NULL DEFAULT 0,
+  "productId" TEXT NOT NULL DEFAULT ''
+);
+CREATE TABLE "RaceMaster" (
+  "id" INTEGER PRIMARY KEY,
+  "nameId" INTEGER NOT NULL DEFAULT 0,
+  "descriptionId" INTEGER NOT NULL DEFAULT 0,
+  "iconId" INTEGER NOT NULL DEFAULT 0,
+  "hp" INTEGER NOT NULL DEFAULT 0,
+  "str" INTEGER NOT NULL DEFAULT 0,
+  "vit" INTEGER NOT NULL DEFAULT 0,
+  "intl" INTEGER NOT NULL DEFAULT 0,
+  "agi" INTEGER NOT NULL DEFAULT 0,
+  "dex" INTEGER NOT NULL DEFAULT 0,
+  "luk" INTEGER NOT NULL DEFAULT 0,
+  "fireRes" INTEGER NOT NULL DEFAULT 0,
+  "waterRes" INTEGER NOT NULL DEFAULT 0,
+  "thunderRes" INTEGER NOT NULL DEFAULT 0,
+  "windRes" INTEGER NOT NULL DEFAULT 0,
+  "earthRes" INTEGER NOT NULL DEFAULT 0,
+  "lightRes" INTEGER NOT NULL DEFAULT 0,
+  "darkRes" INTEGER NOT NULL DEFAULT 0,
+  "poisonRes" INTEGER NOT NULL DEFAULT 0,
+  "paralysisRes" INTEGER NOT NULL DEFAULT 0,
+  "blindRes" INTEGER NOT NULL DEFAULT 0,
+  "sleepRes" INTEGER NOT NULL DEFAULT 0,
+  "panicRes" INTEGER NOT NULL DEFAULT 0,
+  "silentRes" INTEGER NOT NULL DEFAULT 0,
+  "deathRes" INTEGER NOT NULL DEFAULT 0,
+  "avoidRate" INTEGER NOT NULL DEFAULT 0,
+  "counterRate" INTEGER NOT NULL DEFAULT 0,
+  "magicAvoidRate" INTEGER NOT NULL DEFAULT 0,
+  "magicCounterRate" INTEGER NOT NULL DEFAULT 0,
+  "criticalRate" INTEGER NOT NULL DEFAULT 0
+);
+CREATE TABLE "RareShopMaster" (
+  "id" INTEGER PRIMARY KEY,
+  "level" INTEGER NOT NULL DEFAULT 0,
+  "num" INTEGER NOT NULL DEFAULT 0,
+  "value" INTEGER NOT NULL DEFAULT 0
+);
+CREATE TABLE "SkillLearnableJobCapture" (
+  "id" INTEGER PRIMARY KEY,
+  "level" INTEGER NOT NULL DEFAULT 0
+);
+CREATE TABLE "SkillLearnableJobMaster" (
+  "id" INTEGER PRIMARY KEY,
+  "jobId" INTEGER NOT NULL DEFAULT 0,
+  "skillId" INTEGER NOT NULL DEFAULT 0,
+  "maxLevel" INTEGER NOT NULL DEFAULT 0,
+  "prerequisiteIds" TEXT NOT NULL DEFAULT '',
+  "prerequisiteSkillLevels" TEXT NOT NULL DEFAULT ''
+);
+CREATE TABLE "SkillLearnableRaceCapture" (
+  "id" INTEGER PRIMARY KEY,
+  "level" INTEGER NOT NULL DEFAULT 0
+);
+CREATE TABLE "SkillLearnableRaceMaster" (
+  "id" INTEGER PRIMARY KEY,
+  "raceId" INTEGER NOT NULL DEFAULT 0,
+  "skillId" INTEGER NOT NULL DEFAULT 0,
+  "maxLevel" INTEGER NOT NULL DEFAULT 0,
+  "prerequisiteIds" TEXT NOT NULL DEFAULT '',
+  "prerequisiteSkillLevels" TEXT NOT NULL DEFAULT ''
+);
+CREATE TABLE "SkillMaster" (
+  "id" INTEGER PRIMARY KEY,
+  "nameId" INTEGER NOT NULL DEFAULT 0,
+  "descriptionId" INTEGER NOT NULL DEFAULT 0,
+  "kindFlg" INTEGER NOT NULL DEFAULT 0,
+  "timingFlg" INTEGER NOT NULL DEFAULT 0,
+  "multipleFlg" INTEGER NOT NULL DEFAULT 0,  -- bool 0/1
+  "itemKindFlgs" TEXT NOT NULL DEFAULT ''
+);
+CREATE TABLE "SkillSpecMaster" (
+  "id" INTEGER PRIMARY KEY,
+  "skillId" INTEGER NOT NULL DEFAULT 0,
+  "level" INTEGER NOT NULL DEFAULT 0,
+  "nextExp" INTEGER NOT NULL DEFAULT 0,
+  "randomSelectIds" TEXT NOT NULL DEFAULT '',
+  "targetId" INTEGER NOT NULL DEFAULT 0,
+  "damageId" INTEGER NOT NULL DEFAULT 0,
+  "effectIds" TEXT NOT NULL DEFAULT '',
+  "effectInvokeRates" TEXT NOT NULL DEFAULT ''
+);
+-- no Update(); order from PutData
+CREATE TABLE "SpecialSkillMaster" (
+  "raceId" INTEGER NOT NULL DEFAULT 0,
+  "jobId" INTEGER NOT NULL DEFAULT 0,
+  "activeSkillIds" TEXT NOT NULL DEFAULT '',
+  "passiveSkilIds" TEXT NOT NULL DEFAULT '',
+  PRIMARY KEY (raceId, jobId)
+);
+CREATE TABLE "TextMaster" (
+  "id" INTEGER PRIMARY KEY,
+  "define" TEXT NOT NULL DEFAULT ''
+);
+
+-- RaceMaster
+INSERT INTO "RaceMaster" VALUES(1,1,2,1,30,10,10,10,10,10,10,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0);
+INSERT INTO "RaceMaster" VALUES(2,3,4,2,20,6,6,14,14,10,14,0,0,0,0,0,0,0,0,0,0,0,0,0,0,5,0,5,0,0);
+INSERT INTO "RaceMaster" VALUES(3,5,6,3,24,8,8,13,12,12,10,0,0,0,10,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0);
+INSERT INTO "RaceMaster" VALUES(4,7,8,4,36,13,13,6,7,10,8,0,0,0,0,10,0,0,0,0,0,0,0,0,0,0,0,0,0,0);
+INSERT INTO "RaceMaster" VALUES(5,9,10,5,32,12,10,5,13,9,9,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0);
+INSERT INTO "RaceMaster" VALUES(6,11,12,6,26,11,11,11,11,11,5,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0);
+INSERT INTO "RaceMaster" VALUES(7,13,14,7,40,14,14,14,8,8,2,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0);
+INSERT INTO "RaceMaster" VALUES(8,15,16,8,28,8,9,16,11,11,12,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0);
+INSERT INTO "RaceMaster" VALUES(9,17,18,9,10,5,5,5,5,5,5,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0);
+
+-- GrowupRaceMaster
+INSERT INTO "GrowupRaceMaster" VALUES(1,6,2,2,2,2,2,2);
+INSERT INTO "GrowupRaceMaster" VALUES(2,4,1,1,3,3,2,3);
+INSERT INTO "GrowupRaceMaster" VALUES(3,5,1,1,3,2,3,2);
+INSERT INTO "GrowupRaceMaster" VALUES(4,8,3,3,1,1,2,1);
+INSERT INTO "GrowupRaceMaster" VALUES(5,7,3,2,1,3,2,2);
+INSERT INTO "GrowupRaceMaster" VALUES(6,6,2,2,2,2,2,1);
+INSERT INTO "GrowupRaceMaster" VALUES(7,9,3,3,3,1,1,1);
+INSERT INTO "GrowupRaceMaster" VALUES(8,6,1,2,4,2,2,2);
+INSERT INTO "GrowupRaceMaster" VALUES(9,0,0,0,0,0,0,0);
+
+-- JobMaster
+INSERT INTO "JobMaster" VALUES(1,19,20,1,10,5,4,0,2,2,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'1.2.3.4.5','1.2.3.8.9','20.21','30.31','40');
+INSERT INTO "JobMaster" VALUES(2,21,22,2,2,0,0,6,1,2,1,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'1.6','1.8','20.22','31','40');
+INSERT INTO "JobMaster" VALUES(3,23,24,3,4,1,2,5,1,1,2,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'5.6','8','20.22','31','40');
+INSERT INTO "JobMaster" VALUES(4,25,26,4,8,3,3,3,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'2.5','8.9','20.21','30.31','40');
+INSERT INTO "JobMaster" VALUES(5,27,28,5,4,2,1,1,5,4,3,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'1.2','1.8','20','31','40');
+INSERT INTO "JobMaster" VALUES(6,29,30,6,4,3,1,1,3,5,1,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'7.1','1.8','20','30.31','40');
+INSERT INTO "JobMaster" VALUES(7,31,32,7,8,4,3,1,3,2,1,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'10.5','10.8','20.22','31','40');
+INSERT INTO "JobMaster" VALUES(8,33,34,8,10,4,6,0,0,2,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'2.4.5','8.9','20.21','30','40');
+INSERT INTO "JobMaster" VALUES(9,35,36,9,3,0,1,6,1,1,2,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'6.5','8','22','31','40');
+INSERT INTO "JobMaster" VALUES(10,37,38,10,4,1,1,7,2,2,2,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'1.6','8','20.22','31','40');
+INSERT INTO "JobMaster" VALUES(11,39,40,11,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'1','8','20','31','40');
+
+-- GrowupJobMaster
+INSERT INTO "GrowupJobMaster" VALUES(1,4,2,2,0,1,1,0);
+INSERT INTO "GrowupJobMaster" VALUES(2,1,0,0,3,1,1,1);
+INSERT INTO "GrowupJobMaster" VALUES(3,2,0,1,2,1,1,1);
+INSERT INTO "GrowupJobMaster" VALUES(4,3,1,1,1,1,1,1);
+INSERT INTO "GrowupJobMaster" VALUES(5,2,1,1,0,2,2,1);
+INSERT INTO "GrowupJobMaster" VALUES(6,2,1,1,0,1,2,1);
+INSERT INTO "GrowupJobMaster" VALUES(7,3,2,1,0,1,1,1);
+INSERT INTO "GrowupJobMaster" VALUES(8,4,1,3,0,0,1,0);
+INSERT INTO "GrowupJobMaster" VALUES(9,1,0,0,3,1,1,1);
+INSERT INTO "GrowupJobMaster" VALUES(10,2,0,1,3,1,1,1);
+INSERT INTO "GrowupJobMaster" VALUES(11,0,0,0,0,0,0,0);
+
+-- AddStateMaster
+INSERT INTO "AddStateMaster" VALUES(1,41,1,0);
+INSERT INTO "AddStateMaster" VALUES(2,42,2,0);
+INSERT INTO "AddStateMaster" VALUES(3,43,3,0);
+INSERT INTO "AddStateMaster" VALUES(4,44,4,0);
+INSERT INTO "AddStateMaster" VALUES(5,45,5,0);
+INSERT INTO "AddStateMaster" VALUES(6,46,6,0);
+INSERT INTO "AddStateMaster" VALUES(7,47,7,0);
+INSERT INTO "AddStateMaster" VALUES(8,48,8,1);
+INSERT INTO "AddStateMaster" VALUES(9,49,9,0);
+INSERT INTO "AddStateMaster" VALUES(10,50,10,0);
+INSERT INTO "AddStateMaster" VALUES(11,51,11,0);
+INSERT INTO "AddStateMaster" VALUES(12,52,12,0);
+INSERT INTO "AddStateMaster" VALUES(13,53,13,0);
+INSERT INTO "AddStateMaster" VALUES(14,54,14,0);
+INSERT INTO "AddStateMaster" VALUES(15,55,15,0);
+INSERT INTO "AddStateMaster" VALUES(16,56,16,0);
+INSERT INTO "AddStateMaster" VALUES(17,57,17,0);
+INSERT INTO "AddStateMaster" VALUES(20,58,20,1);
+INSERT INTO "AddStateMaster" VALUES(21,59,21,1);
+INSERT INTO "AddStateMaster" VALUES(22,60,22,1);
+
+-- BattleEffectMaster
+INSERT INTO "BattleEffectMaster" VALUES(1,0,1,3,-10,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0);
+INSERT INTO "BattleEffectMaster" VALUES(2,0,2,1,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0);
+INSERT INTO "BattleEffectMaster" VALUES(3,0,3,3,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0);
+INSERT INTO "BattleEffectMaster" VALUES(4,0,4,2,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0);
+INSERT INTO "BattleEffectMaster" VALUES(5,0,5,2,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0);
+INSERT INTO "BattleEffectMaster" VALUES(6,0,6,3,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0);
+INSERT INTO "BattleEffectMaster" VALUES(7,0,7,1,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0);
+INSERT INTO "BattleEffectMaster" VALUES(8,0,8,1,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0);
+INSERT INTO "BattleEffectMaster" VALUES(9,0,9,2,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0);
+INSERT INTO "BattleEffectMaster" VALUES(46,1,20,4,0,10,10,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0);
+
+-- SkillMaster
+INSERT INTO "SkillMaster" VALUES(1,61,62,0,1,1,'0');
+INSERT INTO "SkillMaster" VALUES(2,63,64,0,1,0,'6');
+INSERT INTO "SkillMaster" VALUES(4,65,66,0,1,0,'5.6');
+INSERT INTO "SkillMaster" VALUES(5,67,68,0,2,0,'2.3');
+INSERT INTO "SkillMaster" VALUES(6,69,70,0,0,0,'1');
+INSERT INTO "SkillMaster" VALUES(7,71,72,0,1,0,'7');
+INSERT INTO "SkillMaster" VALUES(9,73,74,0,1,0,'10');
+INSERT INTO "SkillMaster" VALUES(10,75,76,0,1,0,'6');
+INSERT INTO "SkillMaster" VALUES(12,77,78,0,1,0,'0');
+INSERT INTO "SkillMaster" VALUES(13,79,80,0,2,0,'3.5');
+INSERT INTO "SkillMaster" VALUES(14,81,82,0,1,0,'0');
+INSERT INTO "SkillMaster" VALUES(4001,83,84,0,1,0,'2');
+INSERT INTO "SkillMaster" VALUES(1114,85,86,1,0,0,'0');
+INSERT INTO "SkillMaster" VALUES(1115,87,88,1,0,0,'0');
+INSERT INTO "SkillMaster" VALUES(1116,89,90,1,0,0,'0');
+INSERT INTO "SkillMaster" VALUES(1117,91,92,1,0,0,'0');
+INSERT INTO "SkillMaster" VALUES(1118,93,94,1,0,0,'0');
+INSERT INTO "SkillMaster" VALUES(1138,95,96,1,0,0,'0');
+INSERT INTO "SkillMaster" VALUES(1139,97,98,1,0,0,'0');
+INSERT INTO "SkillMaster" VALUES(1145,99,100,1,0,0,'0');
+INSERT INTO "SkillMaster" VALUES(3,101,102,1,0,0,'0');
+INSERT INTO "SkillMaster" VALUES(2002,103,104,1,0,0,'0');
+INSERT INTO "SkillMaster" VALUES(2006,105,106,1,0,0,'0');
+INSERT INTO "SkillMaster" VALUES(2007,107,108,1,0,0,'0');
+INSERT INTO "SkillMaster" VALUES(2008,109,110,1,0,0,'0');
+INSERT INTO "SkillMaster" VALUES(2009,111,112,1,0,0,'0');
+INSERT INTO "SkillMaster" VALUES(2011,113,114,1,0,0,'0');
+INSERT INTO "SkillMaster" VALUES(2012,115,116,1,0,0,'0');
+INSERT INTO "SkillMaster" VALUES(2013,117,118,1,0,0,'0');
+INSERT INTO "SkillMaster" VALUES(2016,119,120,1,0,0,'0');
+INSERT INTO "SkillMaster" VALUES(2017,121,122,1,0,0,'0');
+INSERT INTO "SkillMaster" VALUES(2018,123,124,1,0,0,'0');
+
+-- BattleDamageMaster
+INSERT INTO "BattleDamageMaster" VALUES(11,0,0,100,0,1,0,0,0,0,0);
+INSERT INTO "BattleDamageMaster" VALUES(21,1,1,100,5,1,0,0,0,0,0);
+INSERT INTO "BattleDamageMaster" VALUES(22,1,1,115,5,1,0,0,0,0,0);
+INSERT INTO "BattleDamageMaster" VALUES(23,1,1,130,5,1,0,0,0,0,0);
+INSERT INTO "BattleDamageMaster" VALUES(41,3,0,100,10,1,0,0,0,0,0);
+INSERT INTO "BattleDamageMaster" VALUES(42,3,0,130,10,1,0,0,0,0,0);
+INSERT INTO "BattleDamageMaster" VALUES(43,3,0,160,10,1,0,0,0,0,0);
+INSERT INTO "BattleDamageMaster" VALUES(51,0,0,150,0,1,0,0,0,0,0);
+INSERT INTO "BattleDamageMaster" VALUES(52,0,0,170,0,1,0,0,0,0,0);
+INSERT INTO "BattleDamageMaster" VALUES(53,0,0,190,0,1,0,0,0,0,0);
+INSERT INTO "BattleDamageMaster" VALUES(61,0,0,80,0,1,0,0,0,0,0);
+INSERT INTO "BattleDamageMaster" VALUES(62,0,0,90,0,1,0,0,0,0,0);
+INSERT INTO "BattleDamageMaster" VALUES(63,0,0,100,0,1,0,0,0,0,0);
+INSERT INTO "BattleDamageMaster" VALUES(71,0,0,120,0,1,20,0,0,0,0);
+INSERT INTO "BattleDamageMaster" VALUES(72,0,0,135,0,1,20,0,0,0,0);
+INSERT INTO "BattleDamageMaster" VALUES(73,0,0,150,0,1,20,0,0,0,0);
+INSERT INTO "BattleDamageMaster" VALUES(91,0,0,60,0,2,0,0,0,0,0);
+INSERT INTO "BattleDamageMaster" VALUES(92,0,0,70,0,2,0,0,0,0,0);
+INSERT INTO "BattleDamageMaster" VALUES(93,0,0,80,0,2,0,0,0,0,0);
+INSERT INTO "BattleDamageMaster" VALUES(101,1,7,90,0,1,0,0,0,0,0);
+INSERT INTO "BattleDamageMaster" VALUES(102,1,7,100,0,1,0,0,0,0,0);
+INSERT INTO "BattleDamageMaster" VALUES(103,1,7,110,0,1,0,0,0,0,0);
+INSERT INTO "BattleDamageMaster" VALUES(121,1,4,70,0,1,0,0,0,0,0);
+INSERT INTO "BattleDamageMaster" VALUES(122,1,4,80,0,1,0,0,0,0,0);
+INSERT INTO "BattleDamageMaster" VALUES(123,1,4,90,0,1,0,0,0,0,0);
+INSERT INTO "BattleDamageMaster" VALUES(131,0,0,130,0,1,0,0,0,0,0);
+INSERT INTO "BattleDamageMaster" VALUES(132,0,0,145,0,1,0,0,0,0,0);
+INSERT INTO "BattleDamageMaster" VALUES(133,0,0,160,0,1,0,0,0,0,0);
+INSERT INTO "BattleDamageMaster" VALUES(141,0,0,110,0,1,0,0,0,0,0);
+INSERT INTO "BattleDamageMaster" VALUES(40011,0,1,120,0,1,0,0,0,0,0);
+
+-- SkillSpecMaster
+INSERT INTO "SkillSpecMaster" VALUES(1,1,1,0,'0',1,11,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(2,2,1,53,'0',1,21,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(3,2,2,150,'0',1,22,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(4,2,3,300,'0',1,23,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(5,4,1,53,'0',201,41,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(6,4,2,150,'0',201,42,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(7,4,3,300,'0',201,43,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(8,5,1,53,'0',1,51,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(9,5,2,150,'0',1,52,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(10,5,3,300,'0',1,53,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(11,6,1,53,'0',1,61,'1','30');
+INSERT INTO "SkillSpecMaster" VALUES(12,6,2,150,'0',1,62,'1','30');
+INSERT INTO "SkillSpecMaster" VALUES(13,6,3,300,'0',1,63,'1','30');
+INSERT INTO "SkillSpecMaster" VALUES(14,7,1,53,'0',1,71,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(15,7,2,150,'0',1,72,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(16,7,3,300,'0',1,73,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(17,9,1,53,'0',1,91,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(18,9,2,150,'0',1,92,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(19,9,3,300,'0',1,93,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(20,10,1,53,'0',1,101,'3','30');
+INSERT INTO "SkillSpecMaster" VALUES(21,10,2,150,'0',1,102,'3','30');
+INSERT INTO "SkillSpecMaster" VALUES(22,10,3,300,'0',1,103,'3','30');
+INSERT INTO "SkillSpecMaster" VALUES(23,12,1,53,'0',1,121,'4','20');
+INSERT INTO "SkillSpecMaster" VALUES(24,12,2,150,'0',1,122,'4','20');
+INSERT INTO "SkillSpecMaster" VALUES(25,12,3,300,'0',1,123,'4','20');
+INSERT INTO "SkillSpecMaster" VALUES(26,13,1,53,'0',1,131,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(27,13,2,150,'0',1,132,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(28,13,3,300,'0',1,133,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(29,14,1,53,'0',1,141,'1','20');
+INSERT INTO "SkillSpecMaster" VALUES(30,4001,1,0,'0',1,40011,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(31,1114,1,53,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(32,1114,2,150,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(33,1114,3,300,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(34,1115,1,53,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(35,1115,2,150,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(36,1115,3,300,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(37,1116,1,53,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(38,1116,2,150,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(39,1116,3,300,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(40,1117,1,53,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(41,1117,2,150,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(42,1117,3,300,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(43,1118,1,53,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(44,1118,2,150,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(45,1118,3,300,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(46,1138,1,53,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(47,1138,2,150,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(48,1138,3,300,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(49,1139,1,53,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(50,1139,2,150,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(51,1139,3,300,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(52,1145,1,53,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(53,1145,2,150,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(54,1145,3,300,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(55,3,1,53,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(56,2002,1,0,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(57,2006,1,0,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(58,2007,1,0,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(59,2008,1,0,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(60,2009,1,0,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(61,2011,1,0,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(62,2012,1,0,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(63,2013,1,0,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(64,2016,1,0,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(65,2017,1,0,'0',0,0,'0','0');
+INSERT INTO "SkillSpecMaster" VALUES(66,2018,1,0,'0',0,0,'0','0');
+
+-- SkillLearnableJobMaster
+INSERT INTO "SkillLearnableJobMaster" VALUES(1,0,1,1,'0','0');
+INSERT INTO "SkillLearnableJobMaster" VALUES(2,1,5,3,'0','0');
+INSERT INTO "SkillLearnableJobMaster" VALUES(3,1,1117,3,'0','0');
+INSERT INTO "SkillLearnableJobMaster" VALUES(4,2,2,3,'0','0');
+INSERT INTO "SkillLearnableJobMaster" VALUES(5,2,10,3,'4','2');
+INSERT INTO "SkillLearnableJobMaster" VALUES(6,3,4,3,'0','0');
+INSERT INTO "SkillLearnableJobMaster" VALUES(7,4,4,3,'0','0');
+INSERT INTO "SkillLearnableJobMaster" VALUES(8,4,5,3,'0','0');
+INSERT INTO "SkillLearnableJobMaster" VALUES(9,5,6,3,'0','0');
+INSERT INTO "SkillLearnableJobMaster" VALUES(10,5,1138,3,'0','0');
+INSERT INTO "SkillLearnableJobMaster" VALUES(11,6,7,3,'0','0');
+INSERT INTO "SkillLearnableJobMaster" VALUES(12,7,9,3,'0','0');
+INSERT INTO "SkillLearnableJobMaster" VALUES(13,8,5,3,'0','0');
+INSERT INTO "SkillLearnableJobMaster" VALUES(14,8,1118,3,'0','0');
+INSERT INTO "SkillLearnableJobMaster" VALUES(15,9,2,3,'0','0');
+INSERT INTO "SkillLearnableJobMaster" VALUES(16,9,10,3,'15','2');
+INSERT INTO "SkillLearnableJobMaster" VALUES(17,10,2,3,'0','0');
+
+-- SkillLearnableJobCapture
+INSERT INTO "SkillLearnableJobCapture" VALUES(1,1);
+INSERT INTO "SkillLearnableJobCapture" VALUES(2,0);
+INSERT INTO "SkillLearnableJobCapture" VALUES(3,0);
+INSERT INTO "SkillLearnableJobCapture" VALUES(4,0);
+INSERT INTO "SkillLearnableJobCapture" VALUES(5,0);
+INSERT INTO "SkillLearnableJobCapture" VALUES(6,0);
+INSERT INTO "SkillLearnableJobCapture" VALUES(7,0);
+INSERT INTO "SkillLearnableJobCapture" VALUES(8,0);
+INSERT INTO "SkillLearnableJobCapture" VALUES(9,0);
+INSERT INTO "SkillLearnableJobCapture" VALUES(10,0);
+INSERT INTO "SkillLearnableJobCapture" VALUES(11,0);
+INSERT INTO "SkillLearnableJobCapture" VALUES(12,0);
+INSERT INTO "SkillLearnableJobCapture" VALUES(13,0);
+INSERT INTO "SkillLearnableJobCapture" VALUES(14,0);
+INSERT INTO "SkillLearnableJobCapture" VALUES(15,0);
+INSERT INTO "SkillLearnableJobCapture" VALUES(16,0);
+INSERT INTO "SkillLearnableJobCapture" VALUES(17,0);
+
+-- SkillLearnableRaceMaster
+INSERT INTO "SkillLearnableRaceMaster" VALUES(1,0,1139,3,'0','0');
+INSERT INTO "SkillLearnableRaceMaster" VALUES(2,1,1145,3,'0','0');
+INSERT INTO "SkillLearnableRaceMaster" VALUES(3,2,12,3,'0','0');
+INSERT INTO "SkillLearnableRaceMaster" VALUES(4,3,1114,3,'0','0');
+INSERT INTO "SkillLearnableRaceMaster" VALUES(5,4,13,3,'0','0');
+INSERT INTO "SkillLearnableRaceMaster" VALUES(6,4,1115,3,'0','0');
+INSERT INTO "SkillLearnableRaceMaster" VALUES(7,5,1116,3,'0','0');
+
+-- SkillLearnableRaceCapture
+INSERT INTO "SkillLearnableRaceCapture" VALUES(1,0);
+INSERT INTO "SkillLearnableRaceCapture" VALUES(2,0);
+INSERT INTO "SkillLearnableRaceCapture" VALUES(3,0);
+INSERT INTO "SkillLearnableRaceCapture" VALUES(4,0);
+INSERT INTO "SkillLearnableRaceCapture" VALUES(5,0);
+INSERT INTO "SkillLearnableRaceCapture" VALUES(6,0);
+INSERT INTO "SkillLearnableRaceCapture" VALUES(7,0);
+
+-- SpecialSkillMaster
+INSERT INTO "SpecialSkillMaster" VALUES(1,3,'0','2018');
+INSERT INTO "SpecialSkillMaster" VALUES(2,0,'0','3.2009');
+INSERT INTO "SpecialSkillMaster" VALUES(3,0,'0','2007');
+INSERT INTO "SpecialSkillMaster" VALUES(3,3,'0','2002');
+INSERT INTO "SpecialSkillMaster" VALUES(4,0,'0','2012');
+INSERT INTO "SpecialSkillMaster" VALUES(4,1,'0','2006');
+INSERT INTO "SpecialSkillMaster" VALUES(5,0,'0','2017');
+INSERT INTO "SpecialSkillMaster" VALUES(6,0,'0','2013');
+INSERT INTO "SpecialSkillMaster" VALUES(7,0,'0','2016');
+INSERT INTO "SpecialSkillMaster" VALUES(8,0,'0','2008.2011');
+
+-- PartySpecialCapture
+INSERT INTO "PartySpecialCapture" VALUES(1,1,'1.1.1');
+
+-- ItemMaster
+INSERT INTO "ItemMaster" VALUES(1,125,126,1,1,5,1,1,40,1,1,0,0,0);
+INSERT INTO "ItemMaster" VALUES(2,127,128,2,1,5,1,2,60,1,1,1,0,0);
+INSERT INTO "ItemMaster" VALUES(3,129,130,6,1,5,1,6,50,1,1,0,0,0);
+INSERT INTO "ItemMaster" VALUES(4,131,132,8,1,5,1,8,50,1,1,0,0,0);
+INSERT INTO "ItemMaster" VALUES(5,133,134,3,2,5,1,3,90,1,1,1,0,0);
+INSERT INTO "ItemMaster" VALUES(6,135,136,4,2,5,1,4,90,1,1,1,0,0);
+INSERT INTO "ItemMaster" VALUES(7,137,138,5,3,5,1,5,130,1,1,1,0,0);
+INSERT INTO "ItemMaster" VALUES(8,139,140,7,3,5,1,7,130,1,1,0,1,0);
+INSERT INTO "ItemMaster" VALUES(9,141,142,10,4,5,1,10,170,1,1,0,0,0);
+INSERT INTO "ItemMaster" VALUES(10,143,144,9,4,5,1,9,170,1,1,2,0,0);
+INSERT INTO "ItemMaster" VALUES(11,145,128,2,5,7,1,2,250,1,1,1,0,0);
+INSERT INTO "ItemMaster" VALUES(12,146,134,3,6,7,1,3,320,1,1,2,1,0);
+INSERT INTO "ItemMaster" VALUES(13,147,126,1,7,7,1,1,400,1,1,0,0,0);
+INSERT INTO "ItemMaster" VALUES(14,148,130,6,8,7,1,6,480,1,1,0,0,0);
+INSERT INTO "ItemMaster" VALUES(16,149,138,5,9,10,1,5,600,1,1,2,0,0);
+INSERT INTO "ItemMaster" VALUES(17,150,140,7,10,10,1,7,700,1,1,1,1,0);
+INSERT INTO "ItemMaster" VALUES(18,151,128,2,11,10,1,2,850,1,1,2,0,0);
+INSERT INTO "ItemMaster" VALUES(19,152,136,4,12,10,1,4,1000,1,1,2,1,0);
+INSERT INTO "ItemMaster" VALUES(21,153,128,2,9,10,1,2,900,1,1,1,0,1);
+INSERT INTO "ItemMaster" VALUES(22,154,130,6,11,10,1,6,1100,1,1,0,0,1);
+INSERT INTO "ItemMaster" VALUES(66,155,128,2,13,10,1,2,2000,1,1,1,0,1);
+INSERT INTO "ItemMaster" VALUES(101,156,157,20,1,5,2,20,40,1,1,0,0,0);
+INSERT INTO "ItemMaster" VALUES(102,158,159,22,1,5,2,22,40,1,1,0,0,0);
+INSERT INTO "ItemMaster" VALUES(103,160,157,20,2,5,2,20,80,1,1,1,0,0);
+INSERT INTO "ItemMaster" VALUES(104,161,162,21,3,5,2,21,140,1,1,2,0,0);
+INSERT INTO "ItemMaster" VALUES(105,163,159,22,5,7,2,22,240,1,1,0,0,0);
+INSERT INTO "ItemMaster" VALUES(106,164,162,21,7,7,2,21,420,1,1,2,0,0);
+INSERT INTO "ItemMaster" VALUES(107,165,162,21,9,10,2,21,640,1,1,2,0,0);
+INSERT INTO "ItemMaster" VALUES(108,166,162,21,12,10,2,21,1100,1,1,2,0,0);
+INSERT INTO "ItemMaster" VALUES(201,167,168,31,1,5,3,31,30,1,1,0,0,0);
+INSERT INTO "ItemMaster" VALUES(202,169,168,31,2,5,3,31,60,1,1,0,0,0);
+INSERT INTO "ItemMaster" VALUES(203,170,171,30,3,5,3,30,110,1,1,1,0,0);
+INSERT INTO "ItemMaster" VALUES(204,172,171,30,6,7,3,30,300,1,1,2,0,0);
+INSERT INTO "ItemMaster" VALUES(205,173,168,31,10,10,3,31,650,1,1,0,0,0);
+INSERT INTO "ItemMaster" VALUES(301,174,175,40,1,5,4,40,40,1,1,0,0,0);
+INSERT INTO "ItemMaster" VALUES(302,176,175,40,4,5,4,40,160,1,1,0,0,0);
+INSERT INTO "ItemMaster" VALUES(303,177,175,40,8,7,4,40,460,1,1,0,0,0);
+INSERT INTO "ItemMaster" VALUES(304,178,175,40,11,10,4,40,800,1,1,0,0,0);
+INSERT INTO "ItemMaster" VALUES(306,179,180,40,6,1,4,40,500,1,0,0,0,1);
+INSERT INTO "ItemMaster" VALUES(307,181,182,40,6,1,4,40,500,1,0,0,0,1);
+INSERT INTO "ItemMaster" VALUES(1201,183,184,99,1,1,5,99,100,1,0,0,0,0);
+INSERT INTO "ItemMaster" VALUES(1202,185,186,99,1,1,5,99,60,1,0,0,0,0);
+INSERT INTO "ItemMaster" VALUES(1203,187,188,99,2,1,5,99,300,1,0,0,0,0);
+INSERT INTO "ItemMaster" VALUES(1204,189,190,99,2,1,5,99,50,1,0,0,0,0);
+INSERT INTO "ItemMaster" VALUES(1205,191,192,99,2,1,5,99,200,1,0,0,0,0);
+INSERT INTO "ItemMaster" VALUES(1208,193,194,99,13,1,5,99,0,0,0,0,0,1);
+INSERT INTO "ItemMaster" VALUES(1209,195,196,99,13,1,5,99,0,0,0,0,0,1);
+
+-- ItemSpecMaster
+INSERT INTO "ItemSpecMaster" VALUES(1,1,0,0,3,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(1,2,0,0,4,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(1,3,0,0,5,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(1,4,0,0,6,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(1,5,0,0,7,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(2,1,0,0,5,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(2,2,0,0,6,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(2,3,0,0,7,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(2,4,0,0,8,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(2,5,0,0,9,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(3,1,0,0,0,0,4,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(3,2,0,0,0,0,5,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(3,3,0,0,0,0,6,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(3,4,0,0,0,0,7,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(3,5,0,0,0,0,8,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(4,1,0,0,0,2,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(4,2,0,0,0,3,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(4,3,0,0,0,4,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(4,4,0,0,0,5,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(4,5,0,0,0,6,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(5,1,0,0,7,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(5,2,0,0,8,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(5,3,0,0,9,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(5,4,0,0,10,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(5,5,0,0,11,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(6,1,0,0,7,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(6,2,0,0,8,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(6,3,0,0,9,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(6,4,0,0,10,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(6,5,0,0,11,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(7,1,0,0,9,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(7,2,0,0,10,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(7,3,0,0,11,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(7,4,0,0,12,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(7,5,0,0,13,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(8,1,0,0,9,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(8,2,0,0,10,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(8,3,0,0,11,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(8,4,0,0,12,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(8,5,0,0,13,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(9,1,0,0,10,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(9,2,0,0,11,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(9,3,0,0,12,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(9,4,0,0,13,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(9,5,0,0,14,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(10,1,0,0,0,6,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(10,2,0,0,0,7,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(10,3,0,0,0,8,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(10,4,0,0,0,9,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(10,5,0,0,0,10,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(11,1,0,0,14,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(11,2,0,0,16,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(11,3,0,0,18,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(11,4,0,0,20,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(11,5,0,0,22,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(11,6,0,0,24,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(11,7,0,0,26,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(12,1,0,0,20,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(12,2,0,0,22,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(12,3,0,0,24,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(12,4,0,0,26,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(12,5,0,0,28,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(12,6,0,0,30,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(12,7,0,0,32,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(13,1,0,0,16,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(13,2,0,0,18,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(13,3,0,0,20,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(13,4,0,0,22,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(13,5,0,0,24,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(13,6,0,0,26,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(13,7,0,0,28,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(14,1,0,0,0,0,20,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(14,2,0,0,0,0,22,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(14,3,0,0,0,0,24,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(14,4,0,0,0,0,26,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(14,5,0,0,0,0,28,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(14,6,0,0,0,0,30,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(14,7,0,0,0,0,32,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(16,1,0,0,26,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(16,2,0,0,29,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(16,3,0,0,32,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(16,4,0,0,35,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(16,5,0,0,38,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(16,6,0,0,41,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(16,7,0,0,44,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(16,8,0,0,47,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(16,9,0,0,50,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(16,10,0,0,53,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(17,1,0,0,30,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(17,2,0,0,33,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(17,3,0,0,36,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(17,4,0,0,39,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(17,5,0,0,42,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(17,6,0,0,45,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(17,7,0,0,48,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(17,8,0,0,51,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(17,9,0,0,54,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(17,10,0,0,57,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(18,1,0,0,34,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(18,2,0,0,37,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(18,3,0,0,40,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(18,4,0,0,43,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(18,5,0,0,46,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(18,6,0,0,49,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(18,7,0,0,52,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(18,8,0,0,55,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(18,9,0,0,58,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(18,10,0,0,61,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(19,1,0,0,40,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(19,2,0,0,44,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(19,3,0,0,48,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(19,4,0,0,52,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(19,5,0,0,56,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(19,6,0,0,60,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(19,7,0,0,64,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(19,8,0,0,68,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(19,9,0,0,72,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(19,10,0,0,76,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(21,1,1,0,28,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'4001','1','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(21,2,1,0,31,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'4001','1','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(21,3,1,0,34,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'4001','1','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(21,4,1,0,37,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'4001','1','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(21,5,1,0,40,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'4001','1','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(21,6,1,0,43,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'4001','1','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(21,7,1,0,46,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'4001','1','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(21,8,1,0,49,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'4001','1','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(21,9,1,0,52,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'4001','1','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(21,10,1,0,55,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'4001','1','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(22,1,0,0,0,0,36,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(22,2,0,0,0,0,39,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(22,3,0,0,0,0,42,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(22,4,0,0,0,0,45,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(22,5,0,0,0,0,48,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(22,6,0,0,0,0,51,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(22,7,0,0,0,0,54,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(22,8,0,0,0,0,57,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(22,9,0,0,0,0,60,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(22,10,0,0,0,0,63,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(66,1,0,0,50,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','1114','3',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(66,2,0,0,54,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','1114','3',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(66,3,0,0,58,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','1114','3',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(66,4,0,0,62,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','1114','3',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(66,5,0,0,66,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','1114','3',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(66,6,0,0,70,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','1114','3',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(66,7,0,0,74,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','1114','3',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(66,8,0,0,78,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','1114','3',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(66,9,0,0,82,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','1114','3',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(66,10,0,0,86,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','1114','3',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(101,1,0,0,0,2,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(101,2,0,0,0,3,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(101,3,0,0,0,4,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(101,4,0,0,0,5,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(101,5,0,0,0,6,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(102,1,0,0,0,1,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(102,2,0,0,0,2,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(102,3,0,0,0,3,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(102,4,0,0,0,4,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(102,5,0,0,0,5,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(103,1,0,0,0,4,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(103,2,0,0,0,5,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(103,3,0,0,0,6,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(103,4,0,0,0,7,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(103,5,0,0,0,8,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(104,1,0,0,0,7,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(104,2,0,0,0,8,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(104,3,0,0,0,9,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(104,4,0,0,0,10,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(104,5,0,0,0,11,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(105,1,0,0,0,6,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(105,2,0,0,0,8,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(105,3,0,0,0,10,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(105,4,0,0,0,12,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(105,5,0,0,0,14,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(105,6,0,0,0,16,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(105,7,0,0,0,18,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(106,1,0,0,0,14,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(106,2,0,0,0,16,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(106,3,0,0,0,18,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(106,4,0,0,0,20,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(106,5,0,0,0,22,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(106,6,0,0,0,24,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(106,7,0,0,0,26,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(107,1,0,0,0,20,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(107,2,0,0,0,23,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(107,3,0,0,0,26,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(107,4,0,0,0,29,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(107,5,0,0,0,32,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(107,6,0,0,0,35,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(107,7,0,0,0,38,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(107,8,0,0,0,41,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(107,9,0,0,0,44,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(107,10,0,0,0,47,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(108,1,0,0,0,30,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(108,2,0,0,0,34,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(108,3,0,0,0,38,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(108,4,0,0,0,42,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(108,5,0,0,0,46,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(108,6,0,0,0,50,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(108,7,0,0,0,54,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(108,8,0,0,0,58,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(108,9,0,0,0,62,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(108,10,0,0,0,66,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(201,1,0,0,0,1,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(201,2,0,0,0,2,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(201,3,0,0,0,3,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(201,4,0,0,0,4,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(201,5,0,0,0,5,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(202,1,0,0,0,0,2,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(202,2,0,0,0,0,3,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(202,3,0,0,0,0,4,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(202,4,0,0,0,0,5,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(202,5,0,0,0,0,6,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(203,1,0,0,0,4,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(203,2,0,0,0,5,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(203,3,0,0,0,6,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(203,4,0,0,0,7,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(203,5,0,0,0,8,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(204,1,0,0,0,9,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(204,2,0,0,0,11,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(204,3,0,0,0,13,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(204,4,0,0,0,15,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(204,5,0,0,0,17,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(204,6,0,0,0,19,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(204,7,0,0,0,21,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(205,1,0,0,0,0,14,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(205,2,0,0,0,0,16,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(205,3,0,0,0,0,18,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(205,4,0,0,0,0,20,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(205,5,0,0,0,0,22,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(205,6,0,0,0,0,24,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(205,7,0,0,0,0,26,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(205,8,0,0,0,0,28,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(205,9,0,0,0,0,30,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(205,10,0,0,0,0,32,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(301,1,0,0,0,0,0,0,0,2,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(301,2,0,0,0,0,0,0,0,3,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(301,3,0,0,0,0,0,0,0,4,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(301,4,0,0,0,0,0,0,0,5,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(301,5,0,0,0,0,0,0,0,6,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(302,1,0,0,0,0,0,0,0,5,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(302,2,0,0,0,0,0,0,0,6,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(302,3,0,0,0,0,0,0,0,7,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(302,4,0,0,0,0,0,0,0,8,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(302,5,0,0,0,0,0,0,0,9,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(303,1,0,0,0,0,0,8,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(303,2,0,0,0,0,0,10,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(303,3,0,0,0,0,0,12,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(303,4,0,0,0,0,0,14,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(303,5,0,0,0,0,0,16,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(303,6,0,0,0,0,0,18,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(303,7,0,0,0,0,0,20,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(304,1,0,0,0,12,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(304,2,0,0,0,14,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(304,3,0,0,0,16,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(304,4,0,0,0,18,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(304,5,0,0,0,20,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(304,6,0,0,0,22,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(304,7,0,0,0,24,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(304,8,0,0,0,26,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(304,9,0,0,0,28,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(304,10,0,0,0,30,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(306,1,0,0,0,0,0,3,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(307,1,0,0,0,0,0,0,3,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(1201,1,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(1202,1,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(1203,1,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(1204,1,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(1205,1,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(1208,1,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+INSERT INTO "ItemSpecMaster" VALUES(1209,1,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'0','0','0','0',0,0,0);
+
+-- NormalShopMaster
+INSERT INTO "NormalShopMaster" VALUES(1,1,-1);
+INSERT INTO "NormalShopMaster" VALUES(2,1,-1);
+INSERT INTO "NormalShopMaster" VALUES(3,1,-1);
+INSERT INTO "NormalShopMaster" VALUES(4,1,-1);
+INSERT INTO "NormalShopMaster" VALUES(5,1,-1);
+INSERT INTO "NormalShopMaster" VALUES(6,1,-1);
+INSERT INTO "NormalShopMaster" VALUES(7,1,-1);
+INSERT INTO "NormalShopMaster" VALUES(8,1,-1);
+INSERT INTO "NormalShopMaster" VALUES(9,1,-1);
+INSERT INTO "NormalShopMaster" VALUES(10,1,-1);
+INSERT INTO "NormalShopMaster" VALUES(101,1,-1);
+INSERT INTO "NormalShopMaster" VALUES(102,1,-1);
+INSERT INTO "NormalShopMaster" VALUES(103,1,-1);
+INSERT INTO "NormalShopMaster" VALUES(104,1,-1);
+INSERT INTO "NormalShopMaster" VALUES(201,1,-1);
+INSERT INTO "NormalShopMaster" VALUES(202,1,-1);
+INSERT INTO "NormalShopMaster" VALUES(203,1,-1);
+INSERT INTO "NormalShopMaster" VALUES(301,1,-1);
+INSERT INTO "NormalShopMaster" VALUES(302,1,-1);
+INSERT INTO "NormalShopMaster" VALUES(1201,1,-1);
+INSERT INTO "NormalShopMaster" VALUES(1202,1,-1);
+
+-- RareShopMaster
+INSERT INTO "RareShopMaster" VALUES(21,1,-1,300);
+INSERT INTO "RareShopMaster" VALUES(22,1,-1,400);
+INSERT INTO "RareShopMaster" VALUES(306,1,1,500);
+INSERT INTO "RareShopMaster" VALUES(307,1,1,500);
+INSERT INTO "RareShopMaster" VALUES(108,1,-1,350);
+INSERT INTO "RareShopMaster" VALUES(1203,1,-1,100);
+INSERT INTO "RareShopMaster" VALUES(1205,1,-1,50);
+
+-- MedalShopMaster
+INSERT INTO "MedalShopMaster" VALUES(66,1,1,1000);
+INSERT INTO "MedalShopMaster" VALUES(13,3,-1,200);
+INSERT INTO "MedalShopMaster" VALUES(1204,1,-1,30);
+
+-- EnchantMaster
+INSERT INTO "EnchantMaster" VALUES(2,197,198,2,20);
+INSERT INTO "EnchantMaster" VALUES(3,199,200,3,20);
+INSERT INTO "EnchantMaster" VALUES(4,201,202,4,15);
+INSERT INTO "EnchantMaster" VALUES(5,203,204,5,15);
+INSERT INTO "EnchantMaster" VALUES(6,205,206,6,10);
+INSERT INTO "EnchantMaster" VALUES(101,207,208,101,10);
+INSERT INTO "EnchantMaster" VALUES(102,209,210,102,10);
+INSERT INTO "EnchantMaster" VALUES(201,211,212,201,10);
+
+-- EnemyMaster
+INSERT INTO "EnemyMaster" VALUES(1,213,214,1,9,11,18,7,3,2,5,6,3,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'1.1.1','1.1.1','0','0',3);
+INSERT INTO "EnemyMaster" VALUES(2,215,216,2,9,11,24,9,4,3,7,7,4,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'1.1.1','1.1.1','0','0',5);
+INSERT INTO "EnemyMaster" VALUES(3,217,218,3,9,11,16,8,2,2,12,9,5,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'1.14.1','1.1.1','0','0',4);
+INSERT INTO "EnemyMaster" VALUES(4,219,220,4,9,11,20,5,3,9,6,6,4,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'2.1.2','1.1.1','0','0',6);
+INSERT INTO "EnemyMaster" VALUES(11,221,222,11,9,11,70,13,6,4,8,8,5,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'1.1.1','1.1.1','0','0',25);
+INSERT INTO "EnemyMaster" VALUES(21,223,224,21,9,11,120,18,9,3,7,8,4,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'1.1.14','1.1.1','0','0',50);
+INSERT INTO "EnemyMaster" VALUES(31,225,226,31,9,11,160,22,12,8,10,12,6,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'1.1.1','1.1.1','0','0',80);
+INSERT INTO "EnemyMaster" VALUES(32,227,228,32,9,11,200,24,12,6,14,12,6,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'1.14.1','1.1.1','0','0',100);
+INSERT INTO "EnemyMaster" VALUES(41,229,230,41,9,11,60,20,10,4,9,10,5,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'1.1.1','1.1.1','0','0',20);
+INSERT INTO "EnemyMaster" VALUES(42,231,232,42,9,11,50,18,12,2,8,10,3,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'1.1.1','1.1.1','0','0',18);
+INSERT INTO "EnemyMaster" VALUES(43,233,234,43,9,11,45,17,7,8,16,12,8,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'1.14.1','1.1.1','0','0',20);
+INSERT INTO "EnemyMaster" VALUES(44,237,238,44,9,11,110,32,18,8,14,16,8,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'1.1.1','1.1.1','0','0',45);
+INSERT INTO "EnemyMaster" VALUES(45,239,240,45,9,11,90,14,12,30,14,14,8,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'2.1.2','1.1.1','0','0',50);
+INSERT INTO "EnemyMaster" VALUES(46,241,242,46,9,11,140,34,26,6,8,14,5,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'1.1.1','1.1.1','0','0',55);
+INSERT INTO "EnemyMaster" VALUES(47,245,246,47,9,11,180,48,28,14,18,22,10,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'1.1.1','1.1.1','0','0',90);
+INSERT INTO "EnemyMaster" VALUES(48,247,248,48,9,11,140,20,20,46,18,20,10,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'2.2.1','1.1.1','0','0',95);
+INSERT INTO "EnemyMaster" VALUES(49,249,250,49,9,11,260,52,40,4,8,18,4,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'1.1.1','1.1.1','0','0',100);
+INSERT INTO "EnemyMaster" VALUES(50,235,236,50,9,11,260,28,16,6,10,12,5,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'1.1.1','1.1.1','0','0',150);
+INSERT INTO "EnemyMaster" VALUES(60,243,244,60,9,11,480,44,26,24,16,20,8,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'1.2.14','1.1.1','0','0',300);
+INSERT INTO "EnemyMaster" VALUES(70,251,252,70,9,11,800,64,36,30,22,28,12,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'1.2.1','1.1.1','0','0',600);
+INSERT INTO "EnemyMaster" VALUES(80,253,254,80,9,11,700,58,32,40,20,26,12,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'2.1.14','1.1.1','0','0',550);
+INSERT INTO "EnemyMaster" VALUES(90,255,256,90,9,11,1200,72,42,50,26,32,15,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'1.2.1','1.1.1','0','0',1000);
+INSERT INTO "EnemyMaster" VALUES(1001,257,258,1001,9,11,80,30,16,10,12,16,8,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'1.1.1','1.1.1','0','0',30);
+INSERT INTO "EnemyMaster" VALUES(1002,259,260,1002,9,11,100,36,18,10,14,18,8,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'1.1.1','1.1.1','0','0',35);
+INSERT INTO "EnemyMaster" VALUES(1010,261,262,1010,9,11,400,48,26,20,16,22,10,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'1.1.1','1.1.1','0','0',150);
+INSERT INTO "EnemyMaster" VALUES(1020,263,264,1020,9,11,700,60,32,30,20,26,12,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,'1.2.1','1.1.1','0','0',300);
+
+-- EnemyCapture
+INSERT INTO "EnemyCapture" VALUES(1,-1);
+INSERT INTO "EnemyCapture" VALUES(2,-1);
+INSERT INTO "EnemyCapture" VALUES(3,-1);
+INSERT INTO "EnemyCapture" VALUES(4,-1);
+INSERT INTO "EnemyCapture" VALUES(11,-1);
+INSERT INTO "EnemyCapture" VALUES(21,-1);
+INSERT INTO "EnemyCapture" VALUES(31,-1);
+INSERT INTO "EnemyCapture" VALUES(32,-1);
+INSERT INTO "EnemyCapture" VALUES(41,-1);
+INSERT INTO "EnemyCapture" VALUES(42,-1);
+INSERT INTO "EnemyCapture" VALUES(43,-1);
+INSERT INTO "EnemyCapture" VALUES(44,-1);
+INSERT INTO "EnemyCapture" VALUES(45,-1);
+INSERT INTO "EnemyCapture" VALUES(46,-1);
+INSERT INTO "EnemyCapture" VALUES(47,-1);
+INSERT INTO "EnemyCapture" VALUES(48,-1);
+INSERT INTO "EnemyCapture" VALUES(49,-1);
+INSERT INTO "EnemyCapture" VALUES(50,-1);
+INSERT INTO "EnemyCapture" VALUES(60,-1);
+INSERT INTO "EnemyCapture" VALUES(70,-1);
+INSERT INTO "EnemyCapture" VALUES(80,-1);
+INSERT INTO "EnemyCapture" VALUES(90,-1);
+INSERT INTO "EnemyCapture" VALUES(1001,-1);
+INSERT INTO "EnemyCapture" VALUES(1002,-1);
+INSERT INTO "EnemyCapture" VALUES(1010,-1);
+INSERT INTO "EnemyCapture" VALUES(1020,-1);
+
+-- DungeonMaster
+INSERT INTO "DungeonMaster" VALUES(1,1,265,266,0,3,1,'1',30,'1');
+INSERT INTO "DungeonMaster" VALUES(2,1,267,266,0,3,1,'1.2',30,'1');
+INSERT INTO "DungeonMaster" VALUES(3,1,268,266,0,4,1,'2.1',30,'1.2');
+INSERT INTO "DungeonMaster" VALUES(4,1,269,266,0,4,2,'2.3',30,'1.2');
+INSERT INTO "DungeonMaster" VALUES(5,1,270,266,0,5,2,'3.2',30,'2.1');
+INSERT INTO "DungeonMaster" VALUES(6,1,271,266,0,5,2,'3.4',30,'2.3');
+INSERT INTO "DungeonMaster" VALUES(7,1,272,266,0,6,2,'4.3',30,'2.3');
+INSERT INTO "DungeonMaster" VALUES(8,1,273,266,0,6,3,'4.5',30,'3.2');
+INSERT INTO "DungeonMaster" VALUES(101,2,274,275,0,5,2,'3.2',25,'1');
+INSERT INTO "DungeonMaster" VALUES(102,2,276,275,0,5,2,'3.2',25,'1');
+INSERT INTO "DungeonMaster" VALUES(103,2,277,275,0,5,2,'3.2',25,'1');
+INSERT INTO "DungeonMaster" VALUES(104,2,278,275,0,5,2,'3.2',25,'1');
+INSERT INTO "DungeonMaster" VALUES(105,2,279,275,0,5,2,'3.2',25,'1');
+INSERT INTO "DungeonMaster" VALUES(106,2,280,275,0,5,2,'4.3',25,'1');
+INSERT INTO "DungeonMaster" VALUES(107,2,281,275,0,5,2,'4.3',25,'2.1');
+INSERT INTO "DungeonMaster" VALUES(108,2,282,275,0,5,2,'4.3',25,'2.1');
+INSERT INTO "DungeonMaster" VALUES(109,2,283,275,0,6,2,'4.3',25,'2.1');
+INSERT INTO "DungeonMaster" VALUES(110,2,284,275,0,6,2,'5.4',25,'2.1');
+INSERT INTO "DungeonMaster" VALUES(111,2,285,275,0,6,2,'5.4',25,'2.1');
+INSERT INTO "DungeonMaster" VALUES(112,2,286,275,0,6,2,'5.4',25,'2.1');
+INSERT INTO "DungeonMaster" VALUES(113,2,287,275,0,6,2,'5.4',25,'3.2');
+INSERT INTO "DungeonMaster" VALUES(114,2,288,275,0,6,2,'6.5',25,'3.2');
+INSERT INTO "DungeonMaster" VALUES(115,2,289,275,0,6,2,'6.5',25,'3.2');
+INSERT INTO "DungeonMaster" VALUES(116,2,290,275,0,6,2,'6.5',25,'3.2');
+INSERT INTO "DungeonMaster" VALUES(117,2,291,275,0,7,2,'6.5',25,'3.2');
+INSERT INTO "DungeonMaster" VALUES(118,2,292,275,0,7,2,'6.5',25,'3.2');
+INSERT INTO "DungeonMaster" VALUES(119,2,293,275,0,7,2,'7.6',25,'4.3');
+INSERT INTO "DungeonMaster" VALUES(120,2,294,275,0,7,2,'7.6',25,'4.3');
+INSERT INTO "DungeonMaster" VALUES(121,2,295,275,0,7,3,'7.6',25,'4.3');
+INSERT INTO "DungeonMaster" VALUES(122,2,296,275,0,7,3,'7.6',25,'4.3');
+INSERT INTO "DungeonMaster" VALUES(123,2,297,275,0,7,3,'8.7',25,'4.3');
+INSERT INTO "DungeonMaster" VALUES(124,2,298,275,0,7,3,'8.7',25,'4.3');
+INSERT INTO "DungeonMaster" VALUES(125,2,299,275,0,8,3,'8.7',25,'5.4');
+INSERT INTO "DungeonMaster" VALUES(126,2,300,275,0,8,3,'8.7',25,'5.4');
+INSERT INTO "DungeonMaster" VALUES(127,2,301,275,0,8,3,'9.8',25,'5.4');
+INSERT INTO "DungeonMaster" VALUES(128,2,302,275,0,8,3,'9.8',25,'5.4');
+INSERT INTO "DungeonMaster" VALUES(129,2,303,275,0,8,3,'9.8',25,'5.4');
+INSERT INTO "DungeonMaster" VALUES(130,2,304,275,0,8,3,'9.8',25,'5.4');
+INSERT INTO "DungeonMaster" VALUES(131,2,305,275,0,8,3,'9.8',25,'6.5');
+INSERT INTO "DungeonMaster" VALUES(132,2,306,275,0,8,3,'10.9',25,'6.5');
+INSERT INTO "DungeonMaster" VALUES(133,2,307,275,0,9,3,'10.9',25,'6.5');
+INSERT INTO "DungeonMaster" VALUES(134,2,308,275,0,9,3,'10.9',25,'6.5');
+INSERT INTO "DungeonMaster" VALUES(135,2,309,275,0,9,3,'10.9',25,'6.5');
+INSERT INTO "DungeonMaster" VALUES(136,2,310,275,0,9,3,'11.10',25,'6.5');
+INSERT INTO "DungeonMaster" VALUES(137,2,311,275,0,9,3,'11.10',25,'7.6');
+INSERT INTO "DungeonMaster" VALUES(138,2,312,275,0,9,3,'11.10',25,'7.6');
+INSERT INTO "DungeonMaster" VALUES(139,2,313,275,0,9,3,'11.10',25,'7.6');
+INSERT INTO "DungeonMaster" VALUES(140,2,314,275,0,9,3,'12.11',25,'7.6');
+INSERT INTO "DungeonMaster" VALUES(301,3,315,316,0,10,3,'8.9.10',20,'3.4.5');
+
+-- DungeonCapture
+INSERT INTO "DungeonCapture" VALUES(1,1,0,0);
+INSERT INTO "DungeonCapture" VALUES(2,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(3,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(4,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(5,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(6,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(7,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(8,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(101,1,0,0);
+INSERT INTO "DungeonCapture" VALUES(102,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(103,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(104,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(105,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(106,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(107,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(108,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(109,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(110,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(111,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(112,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(113,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(114,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(115,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(116,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(117,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(118,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(119,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(120,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(121,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(122,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(123,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(124,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(125,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(126,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(127,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(128,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(129,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(130,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(131,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(132,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(133,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(134,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(135,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(136,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(137,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(138,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(139,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(140,0,0,0);
+INSERT INTO "DungeonCapture" VALUES(301,0,0,0);
+
+-- DungeonSpecialMaster
+INSERT INTO "DungeonSpecialMaster" VALUES(301,1000);
+
+-- EnemyTempleteMaster
+INSERT INTO "EnemyTempleteMaster" VALUES(1,1,0,'1.2','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(2,1,0,'1.2.1','1.5.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(3,1,1,'11.1','5.2');
+INSERT INTO "EnemyTempleteMaster" VALUES(4,2,0,'1.2','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(5,2,0,'1.2.1','1.5.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(6,2,1,'11.1','5.2');
+INSERT INTO "EnemyTempleteMaster" VALUES(7,3,0,'1.3','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(8,3,0,'1.3.1','1.5.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(9,3,1,'11.1','5.2');
+INSERT INTO "EnemyTempleteMaster" VALUES(10,4,0,'2.3','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(11,4,0,'2.3.2','1.5.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(12,4,1,'21.2','5.2');
+INSERT INTO "EnemyTempleteMaster" VALUES(13,5,0,'3.4','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(14,5,0,'3.4.3','1.5.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(15,5,1,'21.3','5.2');
+INSERT INTO "EnemyTempleteMaster" VALUES(16,6,0,'2.4','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(17,6,0,'2.4.2','1.5.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(18,6,1,'21.2','5.2');
+INSERT INTO "EnemyTempleteMaster" VALUES(19,7,0,'2.4','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(20,7,0,'2.4.2','1.5.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(21,7,1,'31.2','5.2');
+INSERT INTO "EnemyTempleteMaster" VALUES(22,8,0,'3.4','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(23,8,0,'3.4.3','1.5.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(24,8,1,'32.3','5.2');
+INSERT INTO "EnemyTempleteMaster" VALUES(25,101,0,'41.42','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(26,101,0,'42.43.41','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(27,101,1,'50.41.43','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(28,102,0,'41.42','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(29,102,0,'42.43.41','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(30,102,1,'50.41.43','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(31,103,0,'41.42','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(32,103,0,'42.43.41','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(33,103,1,'50.41.43','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(34,104,0,'41.42','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(35,104,0,'42.43.41','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(36,104,1,'50.41.43','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(37,105,0,'41.42','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(38,105,0,'42.43.41','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(39,105,1,'50.41.43','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(40,106,0,'41.42','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(41,106,0,'42.43.41','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(42,106,1,'50.41.43','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(43,107,0,'41.42','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(44,107,0,'42.43.41','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(45,107,1,'50.41.43','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(46,108,0,'41.42','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(47,108,0,'42.43.41','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(48,108,1,'50.41.43','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(49,109,0,'41.42','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(50,109,0,'42.43.41','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(51,109,1,'50.41.43','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(52,110,0,'41.42','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(53,110,0,'42.43.41','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(54,110,1,'50.41.43','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(55,111,0,'41.42','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(56,111,0,'42.43.41','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(57,111,1,'50.41.43','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(58,112,0,'41.42','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(59,112,0,'42.43.41','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(60,112,1,'50.41.43','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(61,113,0,'41.42','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(62,113,0,'42.43.41','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(63,113,1,'50.41.43','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(64,114,0,'44.45','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(65,114,0,'45.46.44','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(66,114,1,'60.44.46','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(67,115,0,'44.45','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(68,115,0,'45.46.44','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(69,115,1,'60.44.46','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(70,116,0,'44.45','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(71,116,0,'45.46.44','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(72,116,1,'60.44.46','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(73,117,0,'44.45','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(74,117,0,'45.46.44','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(75,117,1,'60.44.46','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(76,118,0,'44.45','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(77,118,0,'45.46.44','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(78,118,1,'60.44.46','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(79,119,0,'44.45','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(80,119,0,'45.46.44','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(81,119,1,'60.44.46','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(82,120,0,'44.45','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(83,120,0,'45.46.44','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(84,120,1,'60.44.46','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(85,121,0,'44.45','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(86,121,0,'45.46.44','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(87,121,1,'60.44.46','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(88,122,0,'44.45','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(89,122,0,'45.46.44','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(90,122,1,'60.44.46','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(91,123,0,'44.45','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(92,123,0,'45.46.44','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(93,123,1,'60.44.46','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(94,124,0,'44.45','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(95,124,0,'45.46.44','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(96,124,1,'60.44.46','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(97,125,0,'44.45','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(98,125,0,'45.46.44','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(99,125,1,'60.44.46','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(100,126,0,'44.45','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(101,126,0,'45.46.44','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(102,126,1,'60.44.46','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(103,127,0,'47.48','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(104,127,0,'48.49.47','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(105,127,1,'70.47.49','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(106,128,0,'47.48','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(107,128,0,'48.49.47','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(108,128,1,'70.47.49','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(109,129,0,'47.48','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(110,129,0,'48.49.47','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(111,129,1,'70.47.49','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(112,130,0,'47.48','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(113,130,0,'48.49.47','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(114,130,1,'70.47.49','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(115,131,0,'47.48','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(116,131,0,'48.49.47','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(117,131,1,'70.47.49','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(118,132,0,'47.48','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(119,132,0,'48.49.47','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(120,132,1,'70.47.49','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(121,133,0,'47.48','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(122,133,0,'48.49.47','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(123,133,1,'70.47.49','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(124,134,0,'47.48','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(125,134,0,'48.49.47','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(126,134,1,'80.47.49','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(127,135,0,'47.48','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(128,135,0,'48.49.47','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(129,135,1,'70.47.49','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(130,136,0,'47.48','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(131,136,0,'48.49.47','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(132,136,1,'70.47.49','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(133,137,0,'47.48','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(134,137,0,'48.49.47','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(135,137,1,'70.47.49','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(136,138,0,'47.48','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(137,138,0,'48.49.47','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(138,138,1,'70.47.49','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(139,139,0,'47.48','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(140,139,0,'48.49.47','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(141,139,1,'70.47.49','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(142,140,0,'47.48','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(143,140,0,'48.49.47','1.5.6');
+INSERT INTO "EnemyTempleteMaster" VALUES(144,140,1,'90.47.49','5.1.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(145,301,0,'1001.1002','2.5');
+INSERT INTO "EnemyTempleteMaster" VALUES(146,301,1,'1010.1001','5.2');
+INSERT INTO "EnemyTempleteMaster" VALUES(147,302,0,'1002.1001.1002','1.5.3');
+INSERT INTO "EnemyTempleteMaster" VALUES(148,302,1,'1020.1002','5.2');
+
+-- HelpMaster
+INSERT INTO "HelpMaster" VALUES(1,1,317,318);
+INSERT INTO "HelpMaster" VALUES(2,1,319,320);
+INSERT INTO "HelpMaster" VALUES(3,1,321,322);
+INSERT INTO "HelpMaster" VALUES(4,1,323,324);
+INSERT INTO "HelpMaster" VALUES(5,1,325,326);
+INSERT INTO "HelpMaster" VALUES(9,1,327,328);
+
+-- PurchaseMaster
+INSERT INTO "PurchaseMaster" VALUES(1,329,100,100,'gold_100');
+INSERT INTO "PurchaseMaster" VALUES(2,330,550,500,'gold_550');
+INSERT INTO "PurchaseMaster" VALUES(3,331,1200,1000,'gold_1200');
+
+-- OmakeDungeonBonusCapture
+INSERT INTO "OmakeDungeonBonusCapture" VALUES(1,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0);
+
+-- TextMaster
+INSERT INTO "TextMaster" VALUES(1,'NAME_RACE_1');
+INSERT INTO "TextMaster" VALUES(2,'DESC_RACE_1');
+INSERT INTO "TextMaster" VALUES(3,'NAME_RACE_2');
+INSERT INTO "TextMaster" VALUES(4,'DESC_RACE_2');
+INSERT INTO "TextMaster" VALUES(5,'NAME_RACE_3');
+INSERT INTO "TextMaster" VALUES(6,'DESC_RACE_3');
+INSERT INTO "TextMaster" VALUES(7,'NAME_RACE_4');
+INSERT INTO "TextMaster" VALUES(8,'DESC_RACE_4');
+INSERT INTO "TextMaster" VALUES(9,'NAME_RACE_5');
+INSERT INTO "TextMaster" VALUES(10,'DESC_RACE_5');
+INSERT INTO "TextMaster" VALUES(11,'NAME_RACE_6');
+INSERT INTO "TextMaster" VALUES(12,'DESC_RACE_6');
+INSERT INTO "TextMaster" VALUES(13,'NAME_RACE_7');
+INSERT INTO "TextMaster" VALUES(14,'DESC_RACE_7');
+INSERT INTO "TextMaster" VALUES(15,'NAME_RACE_8');
+INSERT INTO "TextMaster" VALUES(16,'DESC_RACE_8');
+INSERT INTO "TextMaster" VALUES(17,'NAME_RACE_9');
+INSERT INTO "TextMaster" VALUES(18,'DESC_RACE_9');
+INSERT INTO "TextMaster" VALUES(19,'NAME_JOB_1');
+INSERT INTO "TextMaster" VALUES(20,'DESC_JOB_1');
+INSERT INTO "TextMaster" VALUES(21,'NAME_JOB_2');
+INSERT INTO "TextMaster" VALUES(22,'DESC_JOB_2');
+INSERT INTO "TextMaster" VALUES(23,'NAME_JOB_3');
+INSERT INTO "TextMaster" VALUES(24,'DESC_JOB_3');
+INSERT INTO "TextMaster" VALUES(25,'NAME_JOB_4');
+INSERT INTO "TextMaster" VALUES(26,'DESC_JOB_4');
+INSERT INTO "TextMaster" VALUES(27,'NAME_JOB_5');
+INSERT INTO "TextMaster" VALUES(28,'DESC_JOB_5');
+INSERT INTO "TextMaster" VALUES(29,'NAME_JOB_6');
+INSERT INTO "TextMaster" VALUES(30,'DESC_JOB_6');
+INSERT INTO "TextMaster" VALUES(31,'NAME_JOB_7');
+INSERT INTO "TextMaster" VALUES(32,'DESC_JOB_7');
+INSERT INTO "TextMaster" VALUES(33,'NAME_JOB_8');
+INSERT INTO "TextMaster" VALUES(34,'DESC_JOB_8');
+INSERT INTO "TextMaster" VALUES(35,'NAME_JOB_9');
+INSERT INTO "TextMaster" VALUES(36,'DESC_JOB_9');
+INSERT INTO "TextMaster" VALUES(37,'NAME_JOB_10');
+INSERT INTO "TextMaster" VALUES(38,'DESC_JOB_10');
+INSERT INTO "TextMaster" VALUES(39,'NAME_JOB_11');
+INSERT INTO "TextMaster" VALUES(40,'DESC_JOB_11');
+INSERT INTO "TextMaster" VALUES(41,'NAME_STATE_1');
+INSERT INTO "TextMaster" VALUES(42,'NAME_STATE_2');
+INSERT INTO "TextMaster" VALUES(43,'NAME_STATE_3');
+INSERT INTO "TextMaster" VALUES(44,'NAME_STATE_4');
+INSERT INTO "TextMaster" VALUES(45,'NAME_STATE_5');
+INSERT INTO "TextMaster" VALUES(46,'NAME_STATE_6');
+INSERT INTO "TextMaster" VALUES(47,'NAME_STATE_7');
+INSERT INTO "TextMaster" VALUES(48,'NAME_STATE_8');
+INSERT INTO "TextMaster" VALUES(49,'NAME_STATE_9');
+INSERT INTO "TextMaster" VALUES(50,'NAME_STATE_10');
+INSERT INTO "TextMaster" VALUES(51,'NAME_STATE_11');
+INSERT INTO "TextMaster" VALUES(52,'NAME_STATE_12');
+INSERT INTO "TextMaster" VALUES(53,'NAME_STATE_13');
+INSERT INTO "TextMaster" VALUES(54,'NAME_STATE_14');
+INSERT INTO "TextMaster" VALUES(55,'NAME_STATE_15');
+INSERT INTO "TextMaster" VALUES(56,'NAME_STATE_16');
+INSERT INTO "TextMaster" VALUES(57,'NAME_STATE_17');
+INSERT INTO "TextMaster" VALUES(58,'NAME_STATE_20');
+INSERT INTO "TextMaster" VALUES(59,'NAME_STATE_21');
+INSERT INTO "TextMaster" VALUES(60,'NAME_STATE_22');
+INSERT INTO "TextMaster" VALUES(61,'NAME_SKILL_1');
+INSERT INTO "TextMaster" VALUES(62,'DESC_SKILL_1');
+INSERT INTO "TextMaster" VALUES(63,'NAME_SKILL_2');
+INSERT INTO "TextMaster" VALUES(64,'DESC_SKILL_2');
+INSERT INTO "TextMaster" VALUES(65,'NAME_SKILL_4');
+INSERT INTO "TextMaster" VALUES(66,'DESC_SKILL_4');
+INSERT INTO "TextMaster" VALUES(67,'NAME_SKILL_5');
+INSERT INTO "TextMaster" VALUES(68,'DESC_SKILL_5');
+INSERT INTO "TextMaster" VALUES(69,'NAME_SKILL_6');
+INSERT INTO "TextMaster" VALUES(70,'DESC_SKILL_6');
+INSERT INTO "TextMaster" VALUES(71,'NAME_SKILL_7');
+INSERT INTO "TextMaster" VALUES(72,'DESC_SKILL_7');
+INSERT INTO "TextMaster" VALUES(73,'NAME_SKILL_9');
+INSERT INTO "TextMaster" VALUES(74,'DESC_SKILL_9');
+INSERT INTO "TextMaster" VALUES(75,'NAME_SKILL_10');
+INSERT INTO "TextMaster" VALUES(76,'DESC_SKILL_10');
+INSERT INTO "TextMaster" VALUES(77,'NAME_SKILL_12');
+INSERT INTO "TextMaster" VALUES(78,'DESC_SKILL_12');
+INSERT INTO "TextMaster" VALUES(79,'NAME_SKILL_13');
+INSERT INTO "TextMaster" VALUES(80,'DESC_SKILL_13');
+INSERT INTO "TextMaster" VALUES(81,'NAME_SKILL_14');
+INSERT INTO "TextMaster" VALUES(82,'DESC_SKILL_14');
+INSERT INTO "TextMaster" VALUES(83,'NAME_SKILL_4001');
+INSERT INTO "TextMaster" VALUES(84,'DESC_SKILL_4001');
+INSERT INTO "TextMaster" VALUES(85,'NAME_SKILL_1114');
+INSERT INTO "TextMaster" VALUES(86,'DESC_SKILL_1114');
+INSERT INTO "TextMaster" VALUES(87,'NAME_SKILL_1115');
+INSERT INTO "TextMaster" VALUES(88,'DESC_SKILL_1115');
+INSERT INTO "TextMaster" VALUES(89,'NAME_SKILL_1116');
+INSERT INTO "TextMaster" VALUES(90,'DESC_SKILL_1116');
+INSERT INTO "TextMaster" VALUES(91,'NAME_SKILL_1117');
+INSERT INTO "TextMaster" VALUES(92,'DESC_SKILL_1117');
+INSERT INTO "TextMaster" VALUES(93,'NAME_SKILL_1118');
+INSERT INTO "TextMaster" VALUES(94,'DESC_SKILL_1118');
+INSERT INTO "TextMaster" VALUES(95,'NAME_SKILL_1138');
+INSERT INTO "TextMaster" VALUES(96,'DESC_SKILL_1138');
+INSERT INTO "TextMaster" VALUES(97,'NAME_SKILL_1139');
+INSERT INTO "TextMaster" VALUES(98,'DESC_SKILL_1139');
+INSERT INTO "TextMaster" VALUES(99,'NAME_SKILL_1145');
+INSERT INTO "TextMaster" VALUES(100,'DESC_SKILL_1145');
+INSERT INTO "TextMaster" VALUES(101,'NAME_SKILL_3');
+INSERT INTO "TextMaster" VALUES(102,'DESC_SKILL_3');
+INSERT INTO "TextMaster" VALUES(103,'NAME_SKILL_2002');
+INSERT INTO "TextMaster" VALUES(104,'DESC_SKILL_2002');
+INSERT INTO "TextMaster" VALUES(105,'NAME_SKILL_2006');
+INSERT INTO "TextMaster" VALUES(106,'DESC_SKILL_2006');
+INSERT INTO "TextMaster" VALUES(107,'NAME_SKILL_2007');
+INSERT INTO "TextMaster" VALUES(108,'DESC_SKILL_2007');
+INSERT INTO "TextMaster" VALUES(109,'NAME_SKILL_2008');
+INSERT INTO "TextMaster" VALUES(110,'DESC_SKILL_2008');
+INSERT INTO "TextMaster" VALUES(111,'NAME_SKILL_2009');
+INSERT INTO "TextMaster" VALUES(112,'DESC_SKILL_2009');
+INSERT INTO "TextMaster" VALUES(113,'NAME_SKILL_2011');
+INSERT INTO "TextMaster" VALUES(114,'DESC_SKILL_2011');
+INSERT INTO "TextMaster" VALUES(115,'NAME_SKILL_2012');
+INSERT INTO "TextMaster" VALUES(116,'DESC_SKILL_2012');
+INSERT INTO "TextMaster" VALUES(117,'NAME_SKILL_2013');
+INSERT INTO "TextMaster" VALUES(118,'DESC_SKILL_2013');
+INSERT INTO "TextMaster" VALUES(119,'NAME_SKILL_2016');
+INSERT INTO "TextMaster" VALUES(120,'DESC_SKILL_2016');
+INSERT INTO "TextMaster" VALUES(121,'NAME_SKILL_2017');
+INSERT INTO "TextMaster" VALUES(122,'DESC_SKILL_2017');
+INSERT INTO "TextMaster" VALUES(123,'NAME_SKILL_2018');
+INSERT INTO "TextMaster" VALUES(124,'DESC_SKILL_2018');
+INSERT INTO "TextMaster" VALUES(125,'NAME_ITEM_1');
+INSERT INTO "TextMaster" VALUES(126,'DESC_ITEM_KIND_1');
+INSERT INTO "TextMaster" VALUES(127,'NAME_ITEM_2');
+INSERT INTO "TextMaster" VALUES(128,'DESC_ITEM_KIND_2');
+INSERT INTO "TextMaster" VALUES(129,'NAME_ITEM_3');
+INSERT INTO "TextMaster" VALUES(130,'DESC_ITEM_KIND_6');
+INSERT INTO "TextMaster" VALUES(131,'NAME_ITEM_4');
+INSERT INTO "TextMaster" VALUES(132,'DESC_ITEM_KIND_8');
+INSERT INTO "TextMaster" VALUES(133,'NAME_ITEM_5');
+INSERT INTO "TextMaster" VALUES(134,'DESC_ITEM_KIND_3');
+INSERT INTO "TextMaster" VALUES(135,'NAME_ITEM_6');
+INSERT INTO "TextMaster" VALUES(136,'DESC_ITEM_KIND_4');
+INSERT INTO "TextMaster" VALUES(137,'NAME_ITEM_7');
+INSERT INTO "TextMaster" VALUES(138,'DESC_ITEM_KIND_5');
+INSERT INTO "TextMaster" VALUES(139,'NAME_ITEM_8');
+INSERT INTO "TextMaster" VALUES(140,'DESC_ITEM_KIND_7');
+INSERT INTO "TextMaster" VALUES(141,'NAME_ITEM_9');
+INSERT INTO "TextMaster" VALUES(142,'DESC_ITEM_KIND_10');
+INSERT INTO "TextMaster" VALUES(143,'NAME_ITEM_10');
+INSERT INTO "TextMaster" VALUES(144,'DESC_ITEM_KIND_9');
+INSERT INTO "TextMaster" VALUES(145,'NAME_ITEM_11');
+INSERT INTO "TextMaster" VALUES(146,'NAME_ITEM_12');
+INSERT INTO "TextMaster" VALUES(147,'NAME_ITEM_13');
+INSERT INTO "TextMaster" VALUES(148,'NAME_ITEM_14');
+INSERT INTO "TextMaster" VALUES(149,'NAME_ITEM_16');
+INSERT INTO "TextMaster" VALUES(150,'NAME_ITEM_17');
+INSERT INTO "TextMaster" VALUES(151,'NAME_ITEM_18');
+INSERT INTO "TextMaster" VALUES(152,'NAME_ITEM_19');
+INSERT INTO "TextMaster" VALUES(153,'NAME_ITEM_21');
+INSERT INTO "TextMaster" VALUES(154,'NAME_ITEM_22');
+INSERT INTO "TextMaster" VALUES(155,'NAME_ITEM_66');
+INSERT INTO "TextMaster" VALUES(156,'NAME_ITEM_101');
+INSERT INTO "TextMaster" VALUES(157,'DESC_ITEM_KIND_20');
+INSERT INTO "TextMaster" VALUES(158,'NAME_ITEM_102');
+INSERT INTO "TextMaster" VALUES(159,'DESC_ITEM_KIND_22');
+INSERT INTO "TextMaster" VALUES(160,'NAME_ITEM_103');
+INSERT INTO "TextMaster" VALUES(161,'NAME_ITEM_104');
+INSERT INTO "TextMaster" VALUES(162,'DESC_ITEM_KIND_21');
+INSERT INTO "TextMaster" VALUES(163,'NAME_ITEM_105');
+INSERT INTO "TextMaster" VALUES(164,'NAME_ITEM_106');
+INSERT INTO "TextMaster" VALUES(165,'NAME_ITEM_107');
+INSERT INTO "TextMaster" VALUES(166,'NAME_ITEM_108');
+INSERT INTO "TextMaster" VALUES(167,'NAME_ITEM_201');
+INSERT INTO "TextMaster" VALUES(168,'DESC_ITEM_KIND_31');
+INSERT INTO "TextMaster" VALUES(169,'NAME_ITEM_202');
+INSERT INTO "TextMaster" VALUES(170,'NAME_ITEM_203');
+INSERT INTO "TextMaster" VALUES(171,'DESC_ITEM_KIND_30');
+INSERT INTO "TextMaster" VALUES(172,'NAME_ITEM_204');
+INSERT INTO "TextMaster" VALUES(173,'NAME_ITEM_205');
+INSERT INTO "TextMaster" VALUES(174,'NAME_ITEM_301');
+INSERT INTO "TextMaster" VALUES(175,'DESC_ITEM_KIND_40');
+INSERT INTO "TextMaster" VALUES(176,'NAME_ITEM_302');
+INSERT INTO "TextMaster" VALUES(177,'NAME_ITEM_303');
+INSERT INTO "TextMaster" VALUES(178,'NAME_ITEM_304');
+INSERT INTO "TextMaster" VALUES(179,'NAME_ITEM_306');
+INSERT INTO "TextMaster" VALUES(180,'DESC_ITEM_306');
+INSERT INTO "TextMaster" VALUES(181,'NAME_ITEM_307');
+INSERT INTO "TextMaster" VALUES(182,'DESC_ITEM_307');
+INSERT INTO "TextMaster" VALUES(183,'NAME_ITEM_1201');
+INSERT INTO "TextMaster" VALUES(184,'DESC_ITEM_1201');
+INSERT INTO "TextMaster" VALUES(185,'NAME_ITEM_1202');
+INSERT INTO "TextMaster" VALUES(186,'DESC_ITEM_1202');
+INSERT INTO "TextMaster" VALUES(187,'NAME_ITEM_1203');
+INSERT INTO "TextMaster" VALUES(188,'DESC_ITEM_1203');
+INSERT INTO "TextMaster" VALUES(189,'NAME_ITEM_1204');
+INSERT INTO "TextMaster" VALUES(190,'DESC_ITEM_1204');
+INSERT INTO "TextMaster" VALUES(191,'NAME_ITEM_1205');
+INSERT INTO "TextMaster" VALUES(192,'DESC_ITEM_1205');
+INSERT INTO "TextMaster" VALUES(193,'NAME_ITEM_1208');
+INSERT INTO "TextMaster" VALUES(194,'DESC_ITEM_1208');
+INSERT INTO "TextMaster" VALUES(195,'NAME_ITEM_1209');
+INSERT INTO "TextMaster" VALUES(196,'DESC_ITEM_1209');
+INSERT INTO "TextMaster" VALUES(197,'NAME_ENCHANT_2');
+INSERT INTO "TextMaster" VALUES(198,'DESC_ENCHANT_2');
+INSERT INTO "TextMaster" VALUES(199,'NAME_ENCHANT_3');
+INSERT INTO "TextMaster" VALUES(200,'DESC_ENCHANT_3');
+INSERT INTO "TextMaster" VALUES(201,'NAME_ENCHANT_4');
+INSERT INTO "TextMaster" VALUES(202,'DESC_ENCHANT_4');
+INSERT INTO "TextMaster" VALUES(203,'NAME_ENCHANT_5');
+INSERT INTO "TextMaster" VALUES(204,'DESC_ENCHANT_5');
+INSERT INTO "TextMaster" VALUES(205,'NAME_ENCHANT_6');
+INSERT INTO "TextMaster" VALUES(206,'DESC_ENCHANT_6');
+INSERT INTO "TextMaster" VALUES(207,'NAME_ENCHANT_101');
+INSERT INTO "TextMaster" VALUES(208,'DESC_ENCHANT_101');
+INSERT INTO "TextMaster" VALUES(209,'NAME_ENCHANT_102');
+INSERT INTO "TextMaster" VALUES(210,'DESC_ENCHANT_102');
+INSERT INTO "TextMaster" VALUES(211,'NAME_ENCHANT_201');
+INSERT INTO "TextMaster" VALUES(212,'DESC_ENCHANT_201');
+INSERT INTO "TextMaster" VALUES(213,'NAME_ENEMY_1');
+INSERT INTO "TextMaster" VALUES(214,'DESC_ENEMY_1');
+INSERT INTO "TextMaster" VALUES(215,'NAME_ENEMY_2');
+INSERT INTO "TextMaster" VALUES(216,'DESC_ENEMY_2');
+INSERT INTO "TextMaster" VALUES(217,'NAME_ENEMY_3');
+INSERT INTO "TextMaster" VALUES(218,'DESC_ENEMY_3');
+INSERT INTO "TextMaster" VALUES(219,'NAME_ENEMY_4');
+INSERT INTO "TextMaster" VALUES(220,'DESC_ENEMY_4');
+INSERT INTO "TextMaster" VALUES(221,'NAME_ENEMY_11');
+INSERT INTO "TextMaster" VALUES(222,'DESC_ENEMY_11');
+INSERT INTO "TextMaster" VALUES(223,'NAME_ENEMY_21');
+INSERT INTO "TextMaster" VALUES(224,'DESC_ENEMY_21');
+INSERT INTO "TextMaster" VALUES(225,'NAME_ENEMY_31');
+INSERT INTO "TextMaster" VALUES(226,'DESC_ENEMY_31');
+INSERT INTO "TextMaster" VALUES(227,'NAME_ENEMY_32');
+INSERT INTO "TextMaster" VALUES(228,'DESC_ENEMY_32');
+INSERT INTO "TextMaster" VALUES(229,'NAME_ENEMY_41');
+INSERT INTO "TextMaster" VALUES(230,'DESC_ENEMY_41');
+INSERT INTO "TextMaster" VALUES(231,'NAME_ENEMY_42');
+INSERT INTO "TextMaster" VALUES(232,'DESC_ENEMY_42');
+INSERT INTO "TextMaster" VALUES(233,'NAME_ENEMY_43');
+INSERT INTO "TextMaster" VALUES(234,'DESC_ENEMY_43');
+INSERT INTO "TextMaster" VALUES(235,'NAME_ENEMY_50');
+INSERT INTO "TextMaster" VALUES(236,'DESC_ENEMY_50');
+INSERT INTO "TextMaster" VALUES(237,'NAME_ENEMY_44');
+INSERT INTO "TextMaster" VALUES(238,'DESC_ENEMY_44');
+INSERT INTO "TextMaster" VALUES(239,'NAME_ENEMY_45');
+INSERT INTO "TextMaster" VALUES(240,'DESC_ENEMY_45');
+INSERT INTO "TextMaster" VALUES(241,'NAME_ENEMY_46');
+INSERT INTO "TextMaster" VALUES(242,'DESC_ENEMY_46');
+INSERT INTO "TextMaster" VALUES(243,'NAME_ENEMY_60');
+INSERT INTO "TextMaster" VALUES(244,'DESC_ENEMY_60');
+INSERT INTO "TextMaster" VALUES(245,'NAME_ENEMY_47');
+INSERT INTO "TextMaster" VALUES(246,'DESC_ENEMY_47');
+INSERT INTO "TextMaster" VALUES(247,'NAME_ENEMY_48');
+INSERT INTO "TextMaster" VALUES(248,'DESC_ENEMY_48');
+INSERT INTO "TextMaster" VALUES(249,'NAME_ENEMY_49');
+INSERT INTO "TextMaster" VALUES(250,'DESC_ENEMY_49');
+INSERT INTO "TextMaster" VALUES(251,'NAME_ENEMY_70');
+INSERT INTO "TextMaster" VALUES(252,'DESC_ENEMY_70');
+INSERT INTO "TextMaster" VALUES(253,'NAME_ENEMY_80');
+INSERT INTO "TextMaster" VALUES(254,'DESC_ENEMY_80');
+INSERT INTO "TextMaster" VALUES(255,'NAME_ENEMY_90');
+INSERT INTO "TextMaster" VALUES(256,'DESC_ENEMY_90');
+INSERT INTO "TextMaster" VALUES(257,'NAME_ENEMY_1001');
+INSERT INTO "TextMaster" VALUES(258,'DESC_ENEMY_1001');
+INSERT INTO "TextMaster" VALUES(259,'NAME_ENEMY_1002');
+INSERT INTO "TextMaster" VALUES(260,'DESC_ENEMY_1002');
+INSERT INTO "TextMaster" VALUES(261,'NAME_ENEMY_1010');
+INSERT INTO "TextMaster" VALUES(262,'DESC_ENEMY_1010');
+INSERT INTO "TextMaster" VALUES(263,'NAME_ENEMY_1020');
+INSERT INTO "TextMaster" VALUES(264,'DESC_ENEMY_1020');
+INSERT INTO "TextMaster" VALUES(265,'NAME_DUNGEON_1');
+INSERT INTO "TextMaster" VALUES(266,'DESC_DUNGEON_BEGINNER');
+INSERT INTO "TextMaster" VALUES(267,'NAME_DUNGEON_2');
+INSERT INTO "TextMaster" VALUES(268,'NAME_DUNGEON_3');
+INSERT INTO "TextMaster" VALUES(269,'NAME_DUNGEON_4');
+INSERT INTO "TextMaster" VALUES(270,'NAME_DUNGEON_5');
+INSERT INTO "TextMaster" VALUES(271,'NAME_DUNGEON_6');
+INSERT INTO "TextMaster" VALUES(272,'NAME_DUNGEON_7');
+INSERT INTO "TextMaster" VALUES(273,'NAME_DUNGEON_8');
+INSERT INTO "TextMaster" VALUES(274,'NAME_DUNGEON_101');
+INSERT INTO "TextMaster" VALUES(275,'DESC_DUNGEON_NORMAL');
+INSERT INTO "TextMaster" VALUES(276,'NAME_DUNGEON_102');
+INSERT INTO "TextMaster" VALUES(277,'NAME_DUNGEON_103');
+INSERT INTO "TextMaster" VALUES(278,'NAME_DUNGEON_104');
+INSERT INTO "TextMaster" VALUES(279,'NAME_DUNGEON_105');
+INSERT INTO "TextMaster" VALUES(280,'NAME_DUNGEON_106');
+INSERT INTO "TextMaster" VALUES(281,'NAME_DUNGEON_107');
+INSERT INTO "TextMaster" VALUES(282,'NAME_DUNGEON_108');
+INSERT INTO "TextMaster" VALUES(283,'NAME_DUNGEON_109');
+INSERT INTO "TextMaster" VALUES(284,'NAME_DUNGEON_110');
+INSERT INTO "TextMaster" VALUES(285,'NAME_DUNGEON_111');
+INSERT INTO "TextMaster" VALUES(286,'NAME_DUNGEON_112');
+INSERT INTO "TextMaster" VALUES(287,'NAME_DUNGEON_113');
+INSERT INTO "TextMaster" VALUES(288,'NAME_DUNGEON_114');
+INSERT INTO "TextMaster" VALUES(289,'NAME_DUNGEON_115');
+INSERT INTO "TextMaster" VALUES(290,'NAME_DUNGEON_116');
+INSERT INTO "TextMaster" VALUES(291,'NAME_DUNGEON_117');
+INSERT INTO "TextMaster" VALUES(292,'NAME_DUNGEON_118');
+INSERT INTO "TextMaster" VALUES(293,'NAME_DUNGEON_119');
+INSERT INTO "TextMaster" VALUES(294,'NAME_DUNGEON_120');
+INSERT INTO "TextMaster" VALUES(295,'NAME_DUNGEON_121');
+INSERT INTO "TextMaster" VALUES(296,'NAME_DUNGEON_122');
+INSERT INTO "TextMaster" VALUES(297,'NAME_DUNGEON_123');
+INSERT INTO "TextMaster" VALUES(298,'NAME_DUNGEON_124');
+INSERT INTO "TextMaster" VALUES(299,'NAME_DUNGEON_125');
+INSERT INTO "TextMaster" VALUES(300,'NAME_DUNGEON_126');
+INSERT INTO "TextMaster" VALUES(301,'NAME_DUNGEON_127');
+INSERT INTO "TextMaster" VALUES(302,'NAME_DUNGEON_128');
+INSERT INTO "TextMaster" VALUES(303,'NAME_DUNGEON_129');
+INSERT INTO "TextMaster" VALUES(304,'NAME_DUNGEON_130');
+INSERT INTO "TextMaster" VALUES(305,'NAME_DUNGEON_131');
+INSERT INTO "TextMaster" VALUES(306,'NAME_DUNGEON_132');
+INSERT INTO "TextMaster" VALUES(307,'NAME_DUNGEON_133');
+INSERT INTO "TextMaster" VALUES(308,'NAME_DUNGEON_134');
+INSERT INTO "TextMaster" VALUES(309,'NAME_DUNGEON_135');
+INSERT INTO "TextMaster" VALUES(310,'NAME_DUNGEON_136');
+INSERT INTO "TextMaster" VALUES(311,'NAME_DUNGEON_137');
+INSERT INTO "TextMaster" VALUES(312,'NAME_DUNGEON_138');
+INSERT INTO "TextMaster" VALUES(313,'NAME_DUNGEON_139');
+INSERT INTO "TextMaster" VALUES(314,'NAME_DUNGEON_140');
+INSERT INTO "TextMaster" VALUES(315,'NAME_DUNGEON_301');
+INSERT INTO "TextMaster" VALUES(316,'DESC_DUNGEON_SPECIAL');
+INSERT INTO "TextMaster" VALUES(317,'NAME_HELP_1');
+INSERT INTO "TextMaster" VALUES(318,'DESC_HELP_1');
+INSERT INTO "TextMaster" VALUES(319,'NAME_HELP_2');
+INSERT INTO "TextMaster" VALUES(320,'DESC_HELP_2');
+INSERT INTO "TextMaster" VALUES(321,'NAME_HELP_3');
+INSERT INTO "TextMaster" VALUES(322,'DESC_HELP_3');
+INSERT INTO "TextMaster" VALUES(323,'NAME_HELP_4');
+INSERT INTO "TextMaster" VALUES(324,'DESC_HELP_4');
+INSERT INTO "TextMaster" VALUES(325,'NAME_HELP_5');
+INSERT INTO "TextMaster" VALUES(326,'DESC_HELP_5');
+INSERT INTO "TextMaster" VALUES(327,'NAME_HELP_9');
+INSERT INTO "TextMaster" VALUES(328,'DESC_HELP_9');
+INSERT INTO "TextMaster" VALUES(329,'NAME_PURCHASE_1');
+INSERT INTO "TextMaster" VALUES(330,'NAME_PURCHASE_2');
+INSERT INTO "TextMaster" VALUES(331,'NAME_PURCHASE_3');
+
+COMMIT;
