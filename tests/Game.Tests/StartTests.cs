@@ -21,7 +21,7 @@ public class StartTests
 		GameHarness.StartGame(data);
 		Assert.Equal("Prologue", Runner.CurrentSceneName);
 		Assert.True(File.Exists(Path.Combine(data, "gamedata.db")));
-		Assert.Equal(1, UserData.DatabaseVersion);
+		Assert.Equal(2, UserData.DatabaseVersion);
 
 		GameHarness.Tap("SkipButton");
 		GameHarness.RunUntilScene("MenuTownGate");
