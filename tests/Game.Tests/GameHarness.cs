@@ -55,6 +55,7 @@ public static class GameHarness
 		Runner.Start("Title");
 		for (int i = 0; i < 30 && Runner.CurrentSceneName == "Title" && !Runner.QuitRequested; i++) {
 			Runner.Run(1f);
+			Runner.TapText(MyLib.TextManager.Get(MyLib.TextManager.KEY.DIALOG_LISTITEM_START_SELECT_1));	// the first start's start-select list: new game
 		}
 	}
 

@@ -18,7 +18,9 @@ public class UpdateUserNameHelper : HttpManagerListener
     
     public void OnHttpGetAsciiData(string data)
     {
-        if (string.IsNullOrEmpty(data)){
+        if (data == null){
+            mListener.OnErrorUpdateUserName("error null");
+        } else if (data.Length == 0){
             mListener.OnFinishUpdateUserName(mUserName);
         } else {
             mListener.OnErrorUpdateUserName(data);

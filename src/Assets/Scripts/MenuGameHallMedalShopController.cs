@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using MyLib;
 
@@ -28,7 +29,7 @@ public class MenuGameHallMedalShopController : AbstractUniceStoreBuyAndSellContr
 	}
 
 	protected override List<int> GetItemKindFlags(ItemMasterTable itemMasterTable, int partsId) {
-		return null;
+		return itemMasterTable.SelectFromItemKindFlagForMedalShop().Where(imd => imd.partsId == partsId).Select(imd => imd.itemKindFlg).Distinct().ToList();
 	}
 
 	protected override void OnUpdateItemList(int itemKindFlag) {

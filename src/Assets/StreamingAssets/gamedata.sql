@@ -1090,6 +1090,7 @@ INSERT INTO "NormalShopMaster" VALUES(301,1,-1);
 INSERT INTO "NormalShopMaster" VALUES(302,1,-1);
 INSERT INTO "NormalShopMaster" VALUES(1201,1,-1);
 INSERT INTO "NormalShopMaster" VALUES(1202,1,-1);
+INSERT INTO "NormalShopMaster" VALUES(105,1,1);
 
 -- RareShopMaster
 INSERT INTO "RareShopMaster" VALUES(21,1,-1,300);
@@ -1099,6 +1100,7 @@ INSERT INTO "RareShopMaster" VALUES(307,1,1,500);
 INSERT INTO "RareShopMaster" VALUES(108,1,-1,350);
 INSERT INTO "RareShopMaster" VALUES(1203,1,-1,100);
 INSERT INTO "RareShopMaster" VALUES(1205,1,-1,50);
+INSERT INTO "RareShopMaster" VALUES(13,5,-1,200);
 
 -- MedalShopMaster
 INSERT INTO "MedalShopMaster" VALUES(66,1,1,1000);

@@ -14,7 +14,14 @@ namespace UnityEngine
 		public static bool isEditor { get { return false; } }
 
 		public static void OpenURL(string url) { Runner.Record("OpenURL " + url); }
-		public static void CaptureScreenshot(string filename) { Runner.Record("CaptureScreenshot " + filename); }
+		public static void CaptureScreenshot(string filename)
+		{
+			Runner.Record("CaptureScreenshot " + filename);
+			// on a device the image is written under persistentDataPath; here an empty file stands for it
+			string path = Path.Combine(persistentDataPath, filename);
+			Directory.CreateDirectory(Path.GetDirectoryName(path));
+			File.WriteAllBytes(path, new byte[0]);
+		}
 		public static void Quit() { Runner.Record("Quit"); Runner.Quit(); }
 	}
 }

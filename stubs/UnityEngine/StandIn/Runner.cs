@@ -20,6 +20,8 @@ namespace UnityEngine.StandIn
 		public static List<string> Errors { get; } = new List<string>();
 		public static Dictionary<string, int> ArrayLengths { get; } = new Dictionary<string, int>();
 		public static Dictionary<string, Type> ConcreteTypes { get; } = new Dictionary<string, Type>();
+		public static HashSet<string> InactiveFields { get; } = new HashSet<string>();
+		public static Dictionary<string, string> ParentFields { get; } = new Dictionary<string, string>();
 		public static SystemLanguage SystemLanguage { get; set; } = LanguageOf(CultureInfo.CurrentUICulture);
 		public static string CurrentSceneName { get { return Engine.CurrentScene; } }
 

@@ -35,7 +35,7 @@ namespace UnityEngine.StandIn
 					if (Runner.ConcreteTypes.ContainsKey(type.Name + "." + f.Name) || Runner.ArrayLengths.ContainsKey(type.Name + "." + f.Name)) key = type.Name + "." + f.Name;
 					if (IsReference(ft))
 					{
-						if (f.GetValue(c) as Object == null) f.SetValue(c, Ancestor(ft) ?? Make(c.transform, ChildName(f.Name), ft, key));
+						if (f.GetValue(c) as Object == null) f.SetValue(c, Ancestor(ft) ?? Make(ParentOf(c, key), ChildName(f.Name), ft, key));
 					}
 					else if (ft.IsArray && IsReference(ft.GetElementType()) && f.GetValue(c) == null)
 					{
@@ -82,6 +82,16 @@ namespace UnityEngine.StandIn
 			return null;
 		}
 
+		// 表 (rule 5) が別の参照先の子だと言うとき、その参照先の下に作る
+		static Transform ParentOf(Component c, string key)
+		{
+			string parentField;
+			if (!Runner.ParentFields.TryGetValue(key, out parentField)) return c.transform;
+			object parent = Of(c.GetType()).First(f => f.Name == parentField).GetValue(c);
+			GameObject go = parent as GameObject;
+			return go != null ? go.transform : ((Component)parent).transform;
+		}
+
 		// 先頭の m / _ を除く (mOkButton -> OkButton)
 		internal static string ChildName(string field)
 		{
@@ -124,6 +134,8 @@ namespace UnityEngine.StandIn
 			// 表 (rule 5) がこの参照先の持つコンポーネントを言うとき
 			Type held;
 			if (Runner.ConcreteTypes.TryGetValue(key, out held) && held != type) go.GetComponent(held);
+			// 表 (rule 5) がシーンで非表示と言う参照先
+			if (Runner.InactiveFields.Contains(key)) go.SetActive(false);
 			if (type == typeof(GameObject)) return go;
 			return go.GetComponent(type);
 		}

@@ -29,8 +29,18 @@ namespace UnityEngine.UI
 				int v = mOptions.Count == 0 ? 0 : Mathf.Clamp(value, 0, mOptions.Count - 1);
 				if (v == mValue) return;
 				mValue = v;
+				RefreshShownValue();
 				mOnValueChanged.Invoke(mValue);
 			}
+		}
+
+		// プレハブでは子の "Label" がキャプション
+		Text mCaptionText;
+		public Text captionText { get { return mCaptionText != null ? mCaptionText : transform.Find("Label").GetComponent<Text>(); } set { mCaptionText = value; } }
+
+		public void RefreshShownValue()
+		{
+			if (mValue < mOptions.Count) captionText.text = mOptions[mValue].text;
 		}
 	}
 }

@@ -23,9 +23,9 @@ public static class HttpManager {
         // 非同期通信が完了するまで待機
         yield return www;
 
-        // 完了した時の処理
+        // 完了した時の処理 (通信エラーは null: 空の返事と区別する)
         if (listener != null) {
-            listener.OnHttpGetAsciiData(www.text);
+            listener.OnHttpGetAsciiData(string.IsNullOrEmpty(www.error) ? www.text : null);
         }
     }
     static IEnumerator GetBinaryData (string url, HttpManagerListener listener) {

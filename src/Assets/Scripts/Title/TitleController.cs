@@ -4,12 +4,13 @@ using MyLib;
 /// <summary>
 /// 起動シーン。シーンをまたぐマネージャを置き、言語とDBを準備して最初のシーンへ進む
 /// </summary>
-public class TitleController : BaseMonoBehaviour, MyDatabaseListener
+public class TitleController : BaseMonoBehaviour, MyDatabaseListener, ListDialogEventListener, GetGameDataEventListener, GetCompensationHelperEventListener
 {
 	[SerializeField]
 	private GameObject mBackground;
 
 	private NoButtonDialogController mMargeDialog;
+	private NoButtonDialogController mWaitDialog;
 
 	void Start()
 	{
@@ -83,11 +84,21 @@ public class TitleController : BaseMonoBehaviour, MyDatabaseListener
 		LoadSceneManager.Init(Define.SCENE_TITLE);
 		if (UserData.OpeningFlg)
 		{
-			PrologueController.sIsOnlyBack = false;
-			LoadSceneManager.LoadScene(Define.SCENE_PROLOGUE);
+			ShowStartSelectDialog();
 			return;
 		}
 
+		// 補填があれば受け取ってから進む
+		if (!string.IsNullOrEmpty(UserData.UserId))
+		{
+			GetCompensationHelper.GetCompensation(this, UserData.UserId, this);
+			return;
+		}
+		LoadFirstScene();
+	}
+
+	private void LoadFirstScene()
+	{
 		// アプリ中断時の戦闘へ戻る
 		int battleNowFlg = UserData.BattleNowFlg;
 		string battleScene = (UserData.BattleDungeonId >= 301) ? Define.SCENE_OMAKE_BATTLE : Define.SCENE_QUEST_BATTLE;
@@ -109,5 +120,95 @@ public class TitleController : BaseMonoBehaviour, MyDatabaseListener
 		{
 			LoadSceneManager.LoadScene(Define.SCENE_MENU_MAIN);
 		}
+	}
+
+	/// <summary>
+	/// 初回起動: 新しく始めるか、他の端末のデータを引き継ぐか
+	/// </summary>
+	private void ShowStartSelectDialog()
+	{
+		var builder = new ListDialogBuilder();
+		builder.SetTitle(TextManager.Get(TextManager.KEY.DIALOG_TITLE_START_SELECT));
+		builder.SetListItemArray(TextManager.Get(TextManager.KEY.DIALOG_LISTITEM_START_SELECT_1), TextManager.Get(TextManager.KEY.DIALOG_LISTITEM_START_SELECT_2));
+		builder.SetCancelButton(string.Empty, false);
+		builder.SetListDialogEventListener(this);
+		builder.Show(mBackground);
+	}
+
+	public void OnClickListDialogItemButton(int tag, int index)
+	{
+		if (index == 0)
+		{
+			PrologueController.sIsOnlyBack = false;
+			LoadSceneManager.LoadScene(Define.SCENE_PROLOGUE);
+			return;
+		}
+
+		// 引き継ぎ: ユーザーIDを入力してデータを受け取る
+		var builder = new InputUserIdDialogBuilder();
+		InputUserIdDialogController dialog = null;
+		builder.SetPositiveButton(TextManager.Get(TextManager.KEY.LABEL_OK), () => {
+			var waitBuilder = new NoButtonDialogBuilder();
+			waitBuilder.SetTitle(TextManager.Get(TextManager.KEY.DIALOG_TITLE_CONNECTING));
+			waitBuilder.SetMessage(TextManager.Get(TextManager.KEY.DIALOG_MESSAGE_PLEASE_WAIT));
+			mWaitDialog = waitBuilder.Show(mBackground);
+			new DataTakeoverHelper().GetGameData(this, dialog.GetInputText(), this);
+		});
+		builder.SetNegativeButton(TextManager.Get(TextManager.KEY.LABEL_CANCEL), () => {
+			ShowStartSelectDialog();
+		});
+		dialog = builder.Show(mBackground);
+	}
+
+	public void OnClickListDialogReturnButton(int tag)
+	{
+	}
+
+	public void OnFinishGetGameData()
+	{
+		mWaitDialog.Dismiss();
+		var builder = new SimpleDialogBuilder();
+		builder.SetHeight(400);
+		builder.SetTitle(TextManager.Get(TextManager.KEY.DIALOG_TITLE_CONFIRM));
+		builder.SetMessage(TextManager.Get(TextManager.KEY.DIALOG_MESSAGE_RESTART_APP_FOR_TAKEOVER));
+		builder.SetPositiveButton(TextManager.Get(TextManager.KEY.LABEL_OK), () => {
+			Application.Quit();
+		});
+		builder.SetSingleButton(true);
+		builder.Show(mBackground);
+	}
+
+	public void OnErrorGetGameData()
+	{
+		mWaitDialog.Dismiss();
+		var builder = new SimpleDialogBuilder();
+		builder.SetHeight(400);
+		builder.SetTitle(TextManager.Get(TextManager.KEY.DIALOG_TITLE_ERROR));
+		builder.SetMessage(TextManager.Get(TextManager.KEY.DIALOG_MESSAGE_RETRY_GET_DATA_FOR_TAKEOVER));
+		builder.SetPositiveButton(TextManager.Get(TextManager.KEY.LABEL_RETRY), () => {
+			OnClickListDialogItemButton(0, 1);
+		});
+		builder.SetNegativeButton(TextManager.Get(TextManager.KEY.LABEL_CANCEL), () => {
+			ShowStartSelectDialog();
+		});
+		builder.Show(mBackground);
+	}
+
+	public void OnGetCompensation(bool giftExists, bool giftConfirmed, long giftScCost, long giftAbilityCost, long giftMedalCost, System.Collections.Generic.List<long[]> giftItemGachaData)
+	{
+		// まだ受け取っていない補填を付与する (ゴールド、経験値、メダル、アイテム: ID.レベル.個数)
+		if (giftExists && !giftConfirmed)
+		{
+			UserData.AddGold(giftScCost);
+			UserData.AddExp(giftAbilityCost);
+			UserData.HaveMedal += giftMedalCost;
+			UserData.Save();
+			foreach (long[] item in giftItemGachaData)
+			{
+				int itemKindFlg = MyDatabase.Instance.GetItemMasterTable().SelectFromPrimaryKey((int)item[0]).itemKindFlg;
+				StatusUtil.CheckAndAddItem((int)item[0], (int)item[1], (int)item[2], itemKindFlg);
+			}
+		}
+		LoadFirstScene();
 	}
 }
