@@ -84,7 +84,7 @@ public static class ItemManager {
 	/// 武器の種類（ItemMasterのitemKindFlg）
 	/// </summary>
 	public enum WeaponKind {
-		FIST_M = 7,
-		FIST_L = 8,
+		FIST_M = 10,
+		FIST_L = 11,
 	}
 }
