@@ -244,6 +244,8 @@ namespace UnityEngine.StandIn
 
 		internal static void Reset()
 		{
+			// シーンを閉じてからアプリを終える順 (シーンのものが先)
+			foreach (GameObject go in sRoots.ToArray()) if (!go.mDontDestroyOnLoad) DestroyNow(go);
 			foreach (GameObject go in sRoots.ToArray()) DestroyNow(go);
 			sRoots.Clear();
 			sDestroys.Clear();
