@@ -147,7 +147,7 @@ namespace MyLib {
 		public const string LAVEL_EXP = "EXP";
 		public const string LAVEL_SC = "SC";
 		public const string SOULPOINT = "SP";
-		public const string SHARE_TEXT = " ";
+		public const string SHARE_TEXT = " " + APP_STORE_URL;
 		public const string HASH_TAG = " #RPG";
 
 		// 画面
