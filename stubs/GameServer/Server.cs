@@ -20,8 +20,10 @@ namespace GameServer
 	{
 		public const int START_RATING = 1500;
 		public const int RATING_K = 32;
-		public const int MEDALS_PER_WIN = 3;
-		public const int MEDALS_PER_DRAW = 1;
+		// 報酬の段 (DIALOG_LISTITEM_PV_REWARD_*): この順位まで、この枚数。ほかは REWARD_MEDALS_OTHERS 枚
+		public static readonly int[] REWARD_RANKS = { 1, 3, 10, 30, 50, 100, 300, 500, 1000 };
+		public static readonly int[] REWARD_MEDALS = { 1000, 800, 600, 500, 400, 300, 200, 150, 100 };
+		public const int REWARD_MEDALS_OTHERS = 50;
 		public const int RANKING_MAX = 100;
 		// これより短い返事はクライアントがエラーとして扱う
 		public const int BLOB_MIN_LENGTH = 250;
@@ -486,19 +488,30 @@ namespace GameServer
 			return list.Count(r => r.Result == 2) + "W" + list.Count(r => r.Result == 1) + "L" + (draw > 0 ? draw + "D" : string.Empty);
 		}
 
-		// 報酬: 前回受け取ってからの勝ち MEDALS_PER_WIN 枚、引き分け MEDALS_PER_DRAW 枚。答えたら受け取り済み
+		// 報酬: 前回受け取ってから対戦があれば一日に一度、今の順位の段の枚数。答えたら受け取り済み
 		private Reply GetPvReward(string uid)
 		{
 			var user = FindUser(uid);
 			if (user == null) return Text("error no user");
 			int medals = 0;
-			foreach (var r in MyResults(user, user.RewardFrom))
+			string today = Now().ToString("yyyyMMdd", CultureInfo.InvariantCulture);
+			if (user.RewardDay != today && MyResults(user, user.RewardFrom).Any())
 			{
-				medals += r.Result == 2 ? MEDALS_PER_WIN : (r.Result == 3 ? MEDALS_PER_DRAW : 0);
+				medals = RewardMedals(RankOf(Ranked(), user));
+				user.RewardDay = today;
+				user.RewardFrom = mState.Battles.Count;
+				Save();
 			}
-			user.RewardFrom = mState.Battles.Count;
-			Save();
 			return Text(medals.ToString(CultureInfo.InvariantCulture));
+		}
+
+		public static int RewardMedals(int rank)
+		{
+			for (int i = 0; i < REWARD_RANKS.Length; i++)
+			{
+				if (rank <= REWARD_RANKS[i]) return REWARD_MEDALS[i];
+			}
+			return REWARD_MEDALS_OTHERS;
 		}
 
 		// 12. 通報

@@ -32,6 +32,8 @@ namespace GameServer
 			public DateTime PvUpdated { get; set; }
 			// 報酬を受け取り済みの対戦数(Battles のこの位置から後が未受け取り)
 			public int RewardFrom { get; set; }
+			// 報酬を最後に受け取った日 (yyyyMMdd)
+			public string RewardDay { get; set; }
 			public byte[] TakeoverData { get; set; }
 			// none / started / completed
 			public string TakeoverState { get; set; } = "none";

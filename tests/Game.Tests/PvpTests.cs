@@ -321,7 +321,7 @@ public class PvpTests
 		AssertNoErrors();
 	}
 
-	// B29, B30: a won battle earns medals, claimed once through the reward dialog, then spent in the medal shop.
+	// B29, B30: a battle earns the medals of the player's rank tier, claimed once a day through the reward dialog, then spent in the medal shop.
 	[Fact]
 	public void RewardMedalsAreClaimedAndSpentInTheMedalShop()
 	{
@@ -330,8 +330,7 @@ public class PvpTests
 		Upload();
 		string alice = NewPlayer("Alice", 99);
 		Upload();
-		UserData.HaveMedal = 197;
-		UserData.Save();
+
 		TapTop(Text(TextManager.KEY.LABEL_RANDOM_BATTLE));
 		GameHarness.RunUntilScene(Define.SCENE_PV_BATTLE);
 		RunBattleToResult();
@@ -342,13 +341,14 @@ public class PvpTests
 		TapTop(Text(TextManager.KEY.LABEL_REWARD));
 		Runner.Run(1f);
 		AssertShows(TextManager.KEY.DIALOG_LISTITEM_PV_REWARD_1);
-		Assert.Contains(Text(TextManager.KEY.LABEL_REWARD) + " " + GameServer.Server.MEDALS_PER_WIN, Runner.Screen());
-		Assert.Equal(200, (int)UserData.HaveMedal);
+		// the winner ranks first: the first tier's medals, once a day
+		Assert.Contains(Text(TextManager.KEY.LABEL_REWARD) + " " + GameServer.Server.REWARD_MEDALS[0], Runner.Screen());
+		Assert.Equal(1000, (int)UserData.HaveMedal);
 		TapTop(Text(TextManager.KEY.LABEL_CLOSE));
 		TapTop(Text(TextManager.KEY.LABEL_REWARD));
 		Runner.Run(1f);
 		Assert.Contains(Text(TextManager.KEY.LABEL_REWARD) + " 0", Runner.Screen());
-		Assert.Equal(200, (int)UserData.HaveMedal);
+		Assert.Equal(1000, (int)UserData.HaveMedal);
 		TapTop(Text(TextManager.KEY.LABEL_CLOSE));
 
 		TapTop(Text(TextManager.KEY.LABEL_MEDAL_SHOP));
@@ -356,7 +356,7 @@ public class PvpTests
 		GameHarness.Tap(ItemName(13));
 		TapTop(Text(TextManager.KEY.LABEL_BUY));
 		TapTop("OK");
-		Assert.Equal(0, (int)UserData.HaveMedal);
+		Assert.Equal(800, (int)UserData.HaveMedal);
 		Assert.Single(MyDatabase.Instance.GetItemCaptureTable().SelectFromItemId(13));
 		AssertShows(TextManager.KEY.DIALOG_MESSAGE_CONFIRM_BUY_ITEM);
 		TapTop("OK");
