@@ -59,6 +59,18 @@ public static class GameHarness
 		}
 	}
 
+	/// <summary>A player past the opening: the game started on a new data folder, standing in the main menu. Returns the folder.</summary>
+	public static string StartPastOpening(UnityEngine.SystemLanguage language = UnityEngine.SystemLanguage.English)
+	{
+		string dir = NewFolder();
+		Runner.PersistentDataPath = dir;
+		UserData.OpeningFlg = false;
+		UserData.Save();
+		StartGame(dir, language);
+		RunUntilScene("MenuMain");
+		return dir;
+	}
+
 	/// <summary>The game keeps its state in statics, as a Unity process would: a new game starts them anew.</summary>
 	public static void ResetGameStatics()
 	{

@@ -641,12 +641,7 @@ public class MenusTests
 	static void StartInTown()
 	{
 		UnityPurchasing.sPayForTests = false;
-		string dir = GameHarness.NewFolder();
-		Runner.PersistentDataPath = dir;
-		UserData.OpeningFlg = false;
-		UserData.Save();
-		GameHarness.StartGame(dir);
-		GameHarness.RunUntilScene("MenuMain");
+		string dir = GameHarness.StartPastOpening();
 	}
 
 	/// <summary>Makes a member at the pub (dropdown indexes) and comes back to the town.</summary>

@@ -53,12 +53,7 @@ public class OmakeTests
 	/// </summary>
 	static string ClearGame(UnityEngine.SystemLanguage language)
 	{
-		string dir = GameHarness.NewFolder();
-		Runner.PersistentDataPath = dir;
-		UserData.OpeningFlg = false;
-		UserData.Save();
-		GameHarness.StartGame(dir, language);
-		GameHarness.RunUntilScene(Define.SCENE_MENU_MAIN);
+		string dir = GameHarness.StartPastOpening(language);
 		for (int i = 1; i <= 5; i++) {
 			AddMember("M" + i, 60, i);
 		}

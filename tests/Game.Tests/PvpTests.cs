@@ -29,12 +29,7 @@ public class PvpTests
 	/// </summary>
 	static string NewPlayer(string name, int level = 3)
 	{
-		string dir = GameHarness.NewFolder();
-		Runner.PersistentDataPath = dir;
-		UserData.OpeningFlg = false;
-		UserData.Save();
-		GameHarness.StartGame(dir);
-		GameHarness.RunUntilScene(Define.SCENE_MENU_MAIN);
+		string dir = GameHarness.StartPastOpening();
 		for (int i = 1; i <= 5; i++) {
 			AddMember(name.Substring(0, 1) + i, level, i);
 		}

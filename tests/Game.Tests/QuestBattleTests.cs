@@ -10,12 +10,7 @@ public class QuestBattleTests
 	/// <summary>A player past the opening with the given party deployed, in the town's main menu.</summary>
 	static string StartInTown(int members, int level = 30)
 	{
-		string dir = GameHarness.NewFolder();
-		Runner.PersistentDataPath = dir;
-		UserData.OpeningFlg = false;
-		UserData.Save();
-		GameHarness.StartGame(dir);
-		GameHarness.RunUntilScene(Define.SCENE_MENU_MAIN);
+		string dir = GameHarness.StartPastOpening();
 		for (int i = 1; i <= members; i++) {
 			QuestTests.AddMember("Member" + i, level, i);
 		}

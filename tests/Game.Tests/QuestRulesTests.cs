@@ -10,12 +10,7 @@ public class QuestRulesTests
 {
 	static string StartInTown()
 	{
-		string dir = GameHarness.NewFolder();
-		Runner.PersistentDataPath = dir;
-		UserData.OpeningFlg = false;
-		UserData.Save();
-		GameHarness.StartGame(dir);
-		GameHarness.RunUntilScene(Define.SCENE_MENU_MAIN);
+		string dir = GameHarness.StartPastOpening();
 		return dir;
 	}
 

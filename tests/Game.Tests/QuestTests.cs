@@ -10,12 +10,7 @@ public class QuestTests
 	/// <summary>A player past the opening with the given party deployed, in the town's main menu.</summary>
 	static string StartInTown(int members, int level = 5, UnityEngine.SystemLanguage language = UnityEngine.SystemLanguage.English)
 	{
-		string dir = GameHarness.NewFolder();
-		Runner.PersistentDataPath = dir;
-		UserData.OpeningFlg = false;
-		UserData.Save();
-		GameHarness.StartGame(dir, language);
-		GameHarness.RunUntilScene(Define.SCENE_MENU_MAIN);
+		string dir = GameHarness.StartPastOpening(language);
 		for (int i = 1; i <= members; i++) {
 			AddMember("Member" + i, level, i);
 		}

@@ -15,12 +15,7 @@ public class StoreTests
 	/// <summary>A new user past the opening, standing in the town.</summary>
 	static string StartInTown()
 	{
-		string dir = GameHarness.NewFolder();
-		Runner.PersistentDataPath = dir;
-		UserData.OpeningFlg = false;
-		UserData.Save();
-		GameHarness.StartGame(dir);
-		GameHarness.RunUntilScene("MenuMain");
+		string dir = GameHarness.StartPastOpening();
 		return dir;
 	}
 

@@ -12,12 +12,7 @@ public class TownTests
 	/// <summary>A player past the opening, in the town's main menu.</summary>
 	static void StartInTown()
 	{
-		string dir = GameHarness.NewFolder();
-		Runner.PersistentDataPath = dir;
-		UserData.OpeningFlg = false;
-		UserData.Save();
-		GameHarness.StartGame(dir);
-		GameHarness.RunUntilScene(Define.SCENE_MENU_MAIN);
+		string dir = GameHarness.StartPastOpening();
 	}
 
 	static PartyCaptureData AddMember(string name, int level, int soulPoint = 9, bool dead = false,
