@@ -302,13 +302,14 @@ public class MenusTests
 		Assert.Contains(Text(TextManager.KEY.DIALOG_MESSAGE_CANT_REFINE_THIS_ITEM), Runner.Screen());
 	}
 
-	// B37: full reroll for ENCHANT_REROLL_VAL gold, points only for ENCHANT_ONLY_POINT_VAL, buttons off without gold, saved on close.
+	// B37: full reroll for ENCHANT_REROLL_VAL gold, points only for ENCHANT_ONLY_POINT_VAL (the dearer), only the full
+	// reroll between the two prices, buttons off without gold, saved on close.
 	[Fact]
 	public void EnchantRerollForGold()
 	{
 		StartInTown();
 		AddItem(1);
-		UserData.AddGold(150);
+		UserData.AddGold(200);
 		UserData.Save();
 		GameHarness.Tap("ItemButton");
 		GameHarness.RunUntilScene("GlobalMenuItem");
@@ -317,10 +318,14 @@ public class MenusTests
 		var rerolls = Runner.Controls().Where(c => c.Label == Text(TextManager.KEY.LABEL_REROLLE)).ToList();
 		Assert.Equal(3, rerolls.Count);	// the menu's own + 2 enchant rows for rank 1
 		Runner.Tap(rerolls[1].Number);
-		Assert.Equal(50, UserData.GetHaveGold());
+		Assert.Equal(150, UserData.GetHaveGold());
 		var points = Runner.Controls().Where(c => c.Kind == "Button" && c.Label == Text(TextManager.KEY.LABEL_ONLY_POINT)).ToList();
 		Assert.True(((Button)points[0].Target).interactable);
 		Runner.Tap(points[0].Number);
+		Assert.Equal(50, UserData.GetHaveGold());
+		Assert.False(((Button)points[0].Target).interactable);
+		Assert.True(((Button)rerolls[1].Target).interactable);
+		Runner.Tap(rerolls[1].Number);
 		Assert.Equal(0, UserData.GetHaveGold());
 		Assert.All(Runner.Controls().Where(c => c.Label == Text(TextManager.KEY.LABEL_ONLY_POINT) || c.Label == Text(TextManager.KEY.LABEL_REROLLE)).Skip(1),
 			c => Assert.False(((Button)c.Target).interactable));

@@ -249,7 +249,7 @@ public class OmakeTests
 	}
 
 	// B12 rules: running out of turns is a game over; treasure EXP ×3 become omake points, every member without skill 16
-	// loses its soul points and is lost, and the EXP returned is the last member's spent EXP × the bonus's rate.
+	// loses its soul points and is lost, and the EXP returned is the sum of each lost member's spent EXP × the bonus's rate.
 	[Fact]
 	public void BonusDungeonGameOverLosesThePartyAndReturnsExp()
 	{
@@ -278,7 +278,7 @@ public class OmakeTests
 		Assert.Equal(1, MyDatabase.Instance.GetDungeonCaptureTable().SelectFromPrimaryKey(301).failedNum);
 		long gained = UserData.HaveOmakePoint - points;
 		Assert.True(gained >= treasureExp * 3);
-		Assert.Equal((long)(LevelManager.GetSpentExp(30) * 20 / 100), UserData.GetHaveExp() - exp);
+		Assert.Equal((long)(LevelManager.GetSpentExp(20) * 20 / 100 * 2 + LevelManager.GetSpentExp(30) * 20 / 100), UserData.GetHaveExp() - exp);
 
 		GameHarness.Tap(Label(TextManager.KEY.LABEL_OK));
 		AssertScreen(Label(TextManager.KEY.LABEL_GET_OMAKE_BONUS_VAL));

@@ -222,8 +222,8 @@ namespace MyLib {
 		public const long RARE_GACHA_VAL = 100;
 		public const long RARE_GACHA_TEN_VAL = 900;
 		public const int RARE_GACHA_LOTTERY_CARD_NUM = 10;
-		public const long ENCHANT_ONLY_POINT_VAL = 50;
-		public const long ENCHANT_REROLL_VAL = 100;
+		public const long ENCHANT_ONLY_POINT_VAL = 100;
+		public const long ENCHANT_REROLL_VAL = 50;
 		public const long LOGIN_BONUS_VAL = 10;
 
 		// その他

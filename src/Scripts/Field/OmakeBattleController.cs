@@ -1158,7 +1158,7 @@ public class OmakeBattleController : AbstractQuestBattleController,
 				data.soulPoint = 0;
 				partyCaptureTable.Update(data);
 
-				heroExp = (int)((decimal)LevelManager.GetSpentExp(data.level) * returnExpPer);
+				heroExp += (int)((decimal)LevelManager.GetSpentExp(data.level) * returnExpPer);
 			}
 		}
 
