@@ -14,7 +14,7 @@ public class PlayerShell
 		switch (p[0])
 		{
 		case "quit":
-			Runner.Quit();
+			Runner.Close();
 			return false;
 		case "hold":
 			Runner.Hold(Int(p, 1), Float(p, 2));

@@ -7,8 +7,9 @@ public class Program
 	public static int Main(string[] args)
 	{
 		SceneTable.Configure();
-		Runner.Start(args.Length > 0 ? args[0] : "Title");
+		Runner.Start("Title");
 		Runner.Run(1f);
+		string scene = Open(args.Length > 0 ? args[0] : null);
 		Console.Write(Runner.Screen());
 		string line;
 		while (!Runner.QuitRequested && (line = Console.ReadLine()) != null)
@@ -26,9 +27,19 @@ public class Program
 				continue;
 			}
 			if (!goOn) break;
+			scene = Open(scene);
 			Console.Write(Runner.Screen());
 		}
-		Runner.Quit();
+		Runner.Close();
 		return 0;
+	}
+
+	// 名前で指定したシーンは、Title が最初のシーンへ進んでから、ゲームと同じく LoadSceneManager で開く
+	static string Open(string scene)
+	{
+		if (scene == null || Runner.CurrentSceneName == "Title" || Runner.QuitRequested) return scene;
+		MyLib.LoadSceneManager.LoadScene(scene);
+		Runner.Run(1f);
+		return null;
 	}
 }

@@ -9,6 +9,14 @@ public static class SceneTable
 		Runner.ConcreteTypes.Clear();
 		Runner.InactiveFields.Clear();
 		Runner.ParentFields.Clear();
+		Runner.TouchBlockers.Clear();
+		Runner.FrontFields.Clear();
+
+		// 全画面の画像で奥へのタッチを受け止めるもの (ダイアログのフェード)
+		Runner.TouchBlockers.Add(typeof(AbstractDialogController));
+
+		// ダイアログより手前に描く参照先 ("宣言している型.フィールド")
+		Runner.FrontFields.Add("PvBattleController.mEnemyStatusPanel");	// 結果ダイアログの「敵のパーティ」はダイアログの上に開く
 
 		// 配列の長さ ("宣言している型.フィールド" = コードが使う数)
 		Runner.ArrayLengths["OmakeBonusPowerUpDialogController.mItems"] = 7;		// countNum = 7

@@ -316,18 +316,18 @@ public class MenusTests
 		GameHarness.Tap(ItemName(1));
 		GameHarness.Tap(Text(TextManager.KEY.LABEL_REROLLE));
 		var rerolls = Runner.Controls().Where(c => c.Label == Text(TextManager.KEY.LABEL_REROLLE)).ToList();
-		Assert.Equal(3, rerolls.Count);	// the menu's own + 2 enchant rows for rank 1
-		Runner.Tap(rerolls[1].Number);
+		Assert.Equal(2, rerolls.Count);	// 2 enchant rows for rank 1, in front of the menu's own
+		Runner.Tap(rerolls[0].Number);
 		Assert.Equal(150, UserData.GetHaveGold());
 		var points = Runner.Controls().Where(c => c.Kind == "Button" && c.Label == Text(TextManager.KEY.LABEL_ONLY_POINT)).ToList();
 		Assert.True(((Button)points[0].Target).interactable);
 		Runner.Tap(points[0].Number);
 		Assert.Equal(50, UserData.GetHaveGold());
 		Assert.False(((Button)points[0].Target).interactable);
-		Assert.True(((Button)rerolls[1].Target).interactable);
-		Runner.Tap(rerolls[1].Number);
+		Assert.True(((Button)rerolls[0].Target).interactable);
+		Runner.Tap(rerolls[0].Number);
 		Assert.Equal(0, UserData.GetHaveGold());
-		Assert.All(Runner.Controls().Where(c => c.Label == Text(TextManager.KEY.LABEL_ONLY_POINT) || c.Label == Text(TextManager.KEY.LABEL_REROLLE)).Skip(1),
+		Assert.All(Runner.Controls().Where(c => c.Label == Text(TextManager.KEY.LABEL_ONLY_POINT) || c.Label == Text(TextManager.KEY.LABEL_REROLLE)),
 			c => Assert.False(((Button)c.Target).interactable));
 
 		GameHarness.Tap("HelpButton");

@@ -180,6 +180,7 @@ public class ServerTests
 		UnityEngine.Purchasing.UnityPurchasing.sPayForTests = true;
 		try {
 			GameHarness.Tap("ShopButton");
+			GameHarness.Tap("OK");	// the purchase caution
 			GameHarness.Tap("550 SC");
 			Assert.Contains("The purchase is complete.", Runner.Screen());
 		} finally {
@@ -188,6 +189,7 @@ public class ServerTests
 		Assert.Equal(550, UserData.GetHaveGold());
 
 		// 酒場の枠拡張 (100 SC) は有償分から使われる
+		GameHarness.Tap("OK");
 		GameHarness.Tap("TownButton");
 		GameHarness.Tap("Adas Pub");
 		GameHarness.Tap("More Party Slots");
@@ -250,6 +252,7 @@ public class ServerTests
 			// 課金: 金貨は届き、記録の送信が失敗しても止まらない
 			UnityEngine.Purchasing.UnityPurchasing.sPayForTests = true;
 			GameHarness.Tap("ShopButton");
+			GameHarness.Tap("OK");	// the purchase caution
 			GameHarness.Tap("100 SC");
 			Assert.Contains("The purchase is complete.", Runner.Screen());
 			Assert.Equal(100, UserData.GetHaveGold());

@@ -96,6 +96,9 @@ public class TownTests
 		foreach (var menu in footer) {
 			TapTop(menu.button);
 			Assert.Equal(menu.scene, Runner.CurrentSceneName);
+			if (menu.scene == Define.SCENE_GLOBAL_MENU_SHOP) {
+				TapTop("OK");	// the purchase caution
+			}
 			// away from the main menu the footer offers the way back to town instead of the exit
 			Assert.DoesNotContain(Runner.Controls(), c => c.Label == "ExitButton");
 			TapTop("TownButton");

@@ -11,6 +11,7 @@ namespace UnityEngine
 		internal bool mActiveSelf = true;
 		internal bool mIsAsset;
 		internal bool mDontDestroyOnLoad;
+		internal bool mDrawnInFront;
 		readonly RectTransform mTransform;
 
 		public GameObject() : this("New Game Object") { }

@@ -31,19 +31,26 @@ namespace UnityEngine.StandIn
 		internal static void RemoveRoot(GameObject go) { sRoots.Remove(go); }
 		internal static List<GameObject> Roots { get { return sRoots; } }
 
-		// 階層順 (深さ優先) のすべてのシーンオブジェクト。DontDestroyOnLoad のものは Unity と同じく後ろ
+		// 描く順 (深さ優先) のすべてのシーンオブジェクト。DontDestroyOnLoad のものは Unity と同じく後ろ、手前に描くもの (rule 5) はそのルートの後ろ
 		internal static List<GameObject> AllSceneObjects()
 		{
 			List<GameObject> list = new List<GameObject>();
-			foreach (GameObject root in sRoots.ToArray()) if (!root.mDontDestroyOnLoad) Walk(root, list);
-			foreach (GameObject root in sRoots.ToArray()) if (root.mDontDestroyOnLoad) Walk(root, list);
+			foreach (GameObject root in sRoots.ToArray()) if (!root.mDontDestroyOnLoad) WalkRoot(root, list);
+			foreach (GameObject root in sRoots.ToArray()) if (root.mDontDestroyOnLoad) WalkRoot(root, list);
 			return list;
 		}
-		static void Walk(GameObject go, List<GameObject> list)
+		static void WalkRoot(GameObject root, List<GameObject> list)
+		{
+			List<GameObject> front = new List<GameObject>();
+			Walk(root, list, front);
+			foreach (GameObject go in front) Walk(go, list, null);
+		}
+		static void Walk(GameObject go, List<GameObject> list, List<GameObject> front)
 		{
 			if (go.mDestroyed) return;
+			if (front != null && go.mDrawnInFront) { front.Add(go); return; }
 			list.Add(go);
-			foreach (Transform child in go.transform.mChildren.ToArray()) Walk(child.gameObject, list);
+			foreach (Transform child in go.transform.mChildren.ToArray()) Walk(child.gameObject, list, front);
 		}
 
 		internal static List<MonoBehaviour> ActiveBehaviours()

@@ -29,6 +29,7 @@ namespace UnityEngine.StandIn
 			{
 				mb.mAwoken = true;
 				Send(mb, "Awake");
+				Send(mb, "OnApplicationPause", false);	// Unity も起動時に Awake の後で送る
 			}
 			if (mb.enabled && !mb.mDestroyed && mb.gameObject.activeInHierarchy) Send(mb, "OnEnable");
 		}

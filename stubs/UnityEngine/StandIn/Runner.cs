@@ -14,6 +14,7 @@ namespace UnityEngine.StandIn
 	public static class Runner
 	{
 		static string sPersistentDataPath;
+		static bool sPaused;
 
 		public static bool QuitRequested { get; set; }
 		public static List<string> Recorded { get; } = new List<string>();
@@ -21,6 +22,8 @@ namespace UnityEngine.StandIn
 		public static Dictionary<string, int> ArrayLengths { get; } = new Dictionary<string, int>();
 		public static Dictionary<string, Type> ConcreteTypes { get; } = new Dictionary<string, Type>();
 		public static HashSet<string> InactiveFields { get; } = new HashSet<string>();
+		public static HashSet<Type> TouchBlockers { get; } = new HashSet<Type>();
+		public static HashSet<string> FrontFields { get; } = new HashSet<string>();
 		public static Dictionary<string, string> ParentFields { get; } = new Dictionary<string, string>();
 		public static SystemLanguage SystemLanguage { get; set; } = LanguageOf(CultureInfo.CurrentUICulture);
 		public static string CurrentSceneName { get { return Engine.CurrentScene; } }
@@ -62,6 +65,7 @@ namespace UnityEngine.StandIn
 			Recorded.Clear();
 			Errors.Clear();
 			QuitRequested = false;
+			sPaused = false;
 		}
 
 		public static void Start(string firstScene)
@@ -72,9 +76,10 @@ namespace UnityEngine.StandIn
 
 		public static void RunFrame() { Engine.RunFrame(); }
 
-		// WWW が終わるまでは終わらない
+		// WWW が終わるまでは終わらない。中断中のアプリはフレームを進めない
 		public static void Run(float seconds)
 		{
+			if (sPaused) return;
 			int frames = Math.Max(1, (int)Math.Round(seconds / Engine.FRAME));
 			for (int i = 0; i < frames && !QuitRequested; i++) RunFrame();
 			for (int i = 0; i < 3000 && Engine.RequestsInFlight && !QuitRequested; i++) RunFrame();
@@ -94,11 +99,21 @@ namespace UnityEngine.StandIn
 			QuitRequested = true;
 		}
 
+		// 電話と同じく、動いているアプリは中断してから閉じる
+		public static void Close()
+		{
+			if (!QuitRequested) Pause();
+			Quit();
+		}
+
 		// ---- screen
 		public static List<Control> Controls()
 		{
 			List<Control> list = new List<Control>();
-			foreach (GameObject go in Engine.AllSceneObjects())
+			List<GameObject> objects = Engine.AllSceneObjects();
+			// 一番手前のダイアログの全画面の画像が、それより奥へのタッチを受け止める
+			int front = objects.FindLastIndex(go => go.activeInHierarchy && go.mComponents.Exists(c => !c.mDestroyed && c is Behaviour && ((Behaviour)c).enabled && TouchBlockers.Any(t => t.IsInstanceOfType(c))));
+			foreach (GameObject go in objects.Skip(Math.Max(front, 0)))
 			{
 				if (!go.activeInHierarchy) continue;
 				Component target = null;
@@ -171,6 +186,7 @@ namespace UnityEngine.StandIn
 		// ---- touch
 		static Control Get(int n)
 		{
+			if (sPaused) throw new InvalidOperationException("the app is paused: resume first");
 			List<Control> list = Controls();
 			if (n < 1 || n > list.Count) throw new ArgumentOutOfRangeException("n", "no control " + n + " on the screen (" + list.Count + " controls)");
 			return list[n - 1];
@@ -255,12 +271,15 @@ namespace UnityEngine.StandIn
 
 		public static void Pause()
 		{
+			if (sPaused) return;
 			foreach (MonoBehaviour mb in Engine.ActiveBehaviours()) Lifecycle.Send(mb, "OnApplicationPause", true);
-			Run(1f);
+			sPaused = true;
 		}
 
 		public static void Resume()
 		{
+			if (!sPaused) return;
+			sPaused = false;
 			foreach (MonoBehaviour mb in Engine.ActiveBehaviours()) Lifecycle.Send(mb, "OnApplicationPause", false);
 			Run(1f);
 		}

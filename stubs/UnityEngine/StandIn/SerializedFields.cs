@@ -136,6 +136,8 @@ namespace UnityEngine.StandIn
 			if (Runner.ConcreteTypes.TryGetValue(key, out held) && held != type) go.GetComponent(held);
 			// 表 (rule 5) がシーンで非表示と言う参照先
 			if (Runner.InactiveFields.Contains(key)) go.SetActive(false);
+			// 表 (rule 5) がダイアログより手前に描くと言う参照先
+			go.mDrawnInFront = Runner.FrontFields.Contains(key);
 			if (type == typeof(GameObject)) return go;
 			return go.GetComponent(type);
 		}
