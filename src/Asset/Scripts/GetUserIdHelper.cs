@@ -43,7 +43,8 @@ public class GetUserIdHelper : OnFinishGetUserInfoEventListener
         {
             mMono = mono;
             var encUserName = Uri.EscapeDataString(userName);
-            var url = string.Format(Define.SERVER_URL_GET_USER_ID_FORMAT, encUserName, userPass);
+            var encUserPass = Uri.EscapeDataString(userPass);
+            var url = string.Format(Define.SERVER_URL_GET_USER_ID_FORMAT, encUserName, encUserPass);
             HttpManager.GetAsciiData(mono, url, this);
         }
 
