@@ -13,7 +13,7 @@ public class CharacterListTableViewCellForBattle : TableViewCell<CharacterListTa
 	private int mHpVal = -1;
 	private int mOrgPositionId, mNowPositionId;
 	private int mHpMaxVal;
-	private int mSpVal;
+	private int mSpVal = -1;
     [SerializeField]
     private Image mIcon;
     [SerializeField]
