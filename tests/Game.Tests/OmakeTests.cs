@@ -287,7 +287,7 @@ public class OmakeTests
 		Assert.False(UserData.OmakeEpilogue1Flg);
 	}
 
-	// B13: the power-up dialog from the town gate: tabs, a level bought with omake points, the bonus saved on close.
+	// B13: the power-up dialog from the town gate: tabs, a level bought with omake points, the bonus saved at once.
 	[Fact]
 	public void PowerUpDialogSpendsPointsAndSavesTheBonus()
 	{
@@ -308,7 +308,7 @@ public class OmakeTests
 		Assert.Equal(89, UserData.HaveOmakePoint);
 		AssertScreen(Label(TextManager.KEY.LABEL_HAVE_OMAKE_BONUS_POINT) + "89");
 		AssertScreen("+2 → +4");
-		Assert.Equal(0, Bonus().hp);	// written on close
+		Assert.Equal(1, Bonus().hp);	// written at once, with the spent points
 
 		TapExact(Label(TextManager.KEY.LABEL_CLOSE));
 		Assert.Equal(1, Bonus().hp);

@@ -507,11 +507,16 @@ public class OmakeBonusPowerUpDialogController : AlertDialogController
 		}
 		
 		UserData.HaveOmakePoint -= expTable[mTmpLevels[startNum + index]];
+		mTmpLevels[startNum + index]++;
+		
+		OmakeDungeonBonusCaptureTable table = MyDatabase.Instance.GetOmakeDungeonBonusCaptureTable();
+		OmakeDungeonBonusCaptureData data = table.SelectFromPrimaryKey(1);
+		TmpToData(data);
+		table.Update(data);
 		UserData.Save();
 		
 		SetMessage(MyLib.TextManager.Get(MyLib.TextManager.KEY.LABEL_HAVE_OMAKE_BONUS_POINT) + UserData.HaveOmakePoint);
 		
-		mTmpLevels[startNum + index]++;
 		SetItemButtons(mNowSelectedTabIndex, index);
 	}
 
