@@ -82,6 +82,12 @@ public class SpecialSkillMasterTable : AbstractDbTable<SpecialSkillMasterData>
 		return data;
 	}
 
+	private static bool ContainsSkillId( string ids, int skillId )
+	{
+		if( ids == null ) return false;
+		return System.Text.RegularExpressions.Regex.IsMatch( ids, "(^|[^0-9])" + skillId + "([^0-9]|$)" );
+	}
+
 	/// <summary>
 	/// パッシブスキルIDが所属している種族のデータ取得
 	/// </summary>
@@ -131,7 +137,11 @@ public class SpecialSkillMasterTable : AbstractDbTable<SpecialSkillMasterData>
 		// DataRow -> データ構造に置き換える
 		foreach(DataRow row in dt.Rows)
 		{
-			list.Add( PutData(row) );
+			SpecialSkillMasterData data = PutData(row);
+			if( ContainsSkillId( data.passiveSkilIds, skillId ) )
+			{
+				list.Add( data );
+			}
 		}
 		
 		return list;
