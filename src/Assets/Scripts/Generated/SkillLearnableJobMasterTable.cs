@@ -110,6 +110,7 @@ public class SkillLearnableJobMasterTable : AbstractDbTable<SkillLearnableJobMas
 		sb.Append(tsm).Append(".nameId").Append(", ");
 		sb.Append(tsm).Append(".descriptionId").Append(", ");
 		sb.Append(tsm).Append(".kindFlg").Append(", ");
+		sb.Append(tsm).Append(".timingFlg").Append(", ");
 		sb.Append(tsm).Append(".multipleFlg").Append(", ");
 		sb.Append(tsm).Append(".itemKindFlgs").Append(", ");
 
