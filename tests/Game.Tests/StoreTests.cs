@@ -306,6 +306,9 @@ public class StoreTests
 		Assert.Contains("Button: BalloonItem2", screen);
 		GameHarness.Tap("Item");
 		Assert.Contains("Button: BalloonItem99", Runner.Screen());
+		Assert.DoesNotContain("Hero's Sword", Runner.Screen());	// the tab's kind only
+		GameHarness.Tap("Hand");
+		GameHarness.Tap("BalloonItem2");
 
 		GameHarness.Tap("Hero's Sword");
 		GameHarness.Tap("Buy");
@@ -317,6 +320,7 @@ public class StoreTests
 		Assert.Equal(1, Db.GetItemCaptureTable().GetCaptureItemNum(66));
 		Assert.DoesNotContain("Hero's Sword", Runner.Screen());
 
+		GameHarness.Tap("Item");
 		GameHarness.Tap("Lottery Card");
 		GameHarness.Tap("Buy");
 		Assert.Contains("1 (16)", Runner.Screen());	// 500 / 30

@@ -36,7 +36,7 @@ public class MenuGameHallMedalShopController : AbstractUniceStoreBuyAndSellContr
 		Log.I("MenuGameHallMedalShopController#OnUpdateItemList itemKindFlag=" + itemKindFlag);
 		MyDatabase db = MyDatabase.Instance;
 		TextMasterTable textTable = db.GetTextMasterTable();
-		List<ItemMasterData> dataList = db.GetItemMasterTable().SelectFromItemKindFlagForMedalShop();
+		List<ItemMasterData> dataList = db.GetItemMasterTable().SelectFromItemKindFlagForMedalShop().Where(d => d.itemKindFlg == itemKindFlag).ToList();
 		foreach (ItemMasterData imd in dataList) {
 			bool isOutOfStock = false;
 			MedalShopMasterData msmd = db.GetMedalShopMasterTable().SelectFromPrimaryKey(imd.id);
