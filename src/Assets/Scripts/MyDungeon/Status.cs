@@ -158,6 +158,23 @@ public class Status
         this.specialTargetCoefOne = status.specialTargetCoefOne;
         this.specialTargetCoefTwo = status.specialTargetCoefTwo;
         this.specialTargetCoefThree = status.specialTargetCoefThree;
+
+        this.hitRateBonus = status.hitRateBonus;
+        this.guardPerBonus = status.guardPerBonus;
+        this.escapeRateBonus = status.escapeRateBonus;
+        this.damagePerBonus = status.damagePerBonus;
+        this.healPerBonus = status.healPerBonus;
+        this.addEffectInvokeRateBonus = status.addEffectInvokeRateBonus;
+        this.criticalDamagePerBonus = status.criticalDamagePerBonus;
+        this.damageCutPerBonus = status.damageCutPerBonus;
+        this.healValPerBonus = status.healValPerBonus;
+        this.drainPerBonus = status.drainPerBonus;
+        this.regeneratePerBonus = status.regeneratePerBonus;
+        this.isFloating = status.isFloating;
+        this.isGuts = status.isGuts;
+        this.itemDropRateBonus = status.itemDropRateBonus;
+        this.rareDropRateBonus = status.rareDropRateBonus;
+        this.expUpPerBonus = status.expUpPerBonus;
     }
 
     public void Add(Status status)
