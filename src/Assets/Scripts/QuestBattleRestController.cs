@@ -97,14 +97,7 @@ public class RestInfo
 				flags.Append( asmt.SelectFromPrimaryKey( eff.addStateId ).isBuff ? 1 : 0 );
 				maxTurns.Append( eff.effectTrun );
 				elapsedTurns.Append( 0 );
-				if ( i < mAddEffectList.Count - 1 ){
-					kinds.Append( Define.PERIOD );
-					ids.Append( Define.PERIOD );
-					addStatusIds.Append( Define.PERIOD );
-					flags.Append( Define.PERIOD );
-					maxTurns.Append( Define.PERIOD );
-					elapsedTurns.Append( Define.PERIOD );
-				}
+				isFirst = true;
 			}
 		}
 		mCaptureData.realBuffKinds = kinds.ToString();
