@@ -341,6 +341,12 @@ public class GlobalMenuTacticsEnemysBookDetailController : AbstractReturnButtonC
             }
         }
 
+        for (int i = skillIds.Count; i < skillButtons.Length; i++)
+        {
+            skillButtons[i].transform.FindChild("Text").gameObject.GetComponent<Text>().text = MyLib.Define.HYPHEN;
+            skillButtons[i].onClick.RemoveAllListeners();
+        }
+
         // 開放状態でボタンを抑制.
         mStatusBlindButton.gameObject.SetActive(releaseLevel <= 0);
         mElementBlindButton.gameObject.SetActive(releaseLevel <= 2);
