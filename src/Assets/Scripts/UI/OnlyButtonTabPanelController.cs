@@ -58,6 +58,13 @@ public class OnlyButtonTabPanelController : MonoBehaviour
 	/// </summary>
 	public void SetTabButtons(string[] labels, OnlyButtonTabPanelEventListener listener)
 	{
+		foreach(Button oldButton in mTabButtonList)
+		{
+			if(oldButton != null)
+			{
+				Object.Destroy(oldButton.gameObject);
+			}
+		}
 		mTabButtonList.Clear();
 		mTabButtonPositionXs.Clear();
 		int count = labels.Length;
