@@ -58,6 +58,10 @@ public class TabPanelController : MonoBehaviour
 	{
 		mTabButtonBase.gameObject.SetActive(false);
 		mBalloonItemBase.gameObject.SetActive(false);
+		foreach(Button button in mTabButtonList)
+		{
+			Destroy(button.gameObject);
+		}
 		mTabButtonList.Clear();
 		mItems = items;
 		mSelectedTabIndex = 0;
