@@ -86,8 +86,14 @@ public class PlayerEnemyStatusPanelController : AbstractOptionStatusPanelControl
     List<int> skillIds = mShowData.GetActiveSkillIds();
     List<int> skillLevel = mShowData.GetActiveSkillLevels();
 
-    for (int i = 0; i < skillIds.Count; i++)
+    for (int i = 0; i < skillButtons.Length; i++)
     {
+      if (i >= skillIds.Count)
+      {
+        skillButtons[i].transform.FindChild("Text").gameObject.GetComponent<Text>().text = "";
+        skillButtons[i].onClick.RemoveAllListeners();
+        continue;
+      }
       var skillId = skillIds[i];
       var level = skillLevel[i];
       skillButtons[i].transform.FindChild("Text").gameObject.GetComponent<Text>().text = TextManager.Get(textMasterTable.SelectFromPrimaryKey(skillTable.SelectFromPrimaryKey(skillId).nameId).define);
