@@ -96,10 +96,14 @@ public class DungeonMasterTable : AbstractDbTable<DungeonMasterData> {
 		builder.Append("SELECT ");
 		builder.Append(TableName).Append(".id as uid, ");	//idは各テーブルごとに持つので、命名の衝突が起きる。そのためテーブル名を前置きしている
 		builder.Append(TableName).Append(".kindId, ");
+		builder.Append(TableName).Append(".nameId, ");
 		builder.Append(TableName).Append(".descriptionId, ");
 		builder.Append(TableName).Append(".bgmId, ");
 		builder.Append(TableName).Append(".floorNum, ");
 		builder.Append(TableName).Append(".restNum, ");
+		builder.Append(TableName).Append(".dropItemRanks, ");
+		builder.Append(TableName).Append(".dropItemRate, ");
+		builder.Append(TableName).Append(".dropItemLevelRange, ");
 		builder.Append(captureTable).Append(".releaseFlg, ");
 		builder.Append(captureTable).Append(".clearNum, ");
 		builder.Append(captureTable).Append(".failedNum, ");
