@@ -525,6 +525,7 @@ public class QuestBattleController : AbstractQuestBattleController, OnFooterPane
 			{
 				mSpeedBoost = 1.5f;
 				Time.timeScale *= mSpeedBoost;
+				mBattleSpeed *= mSpeedBoost;
 			}
 		}
 
