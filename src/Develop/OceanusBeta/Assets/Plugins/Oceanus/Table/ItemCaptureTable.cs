@@ -225,6 +225,7 @@ public class ItemCaptureTable : AbstractDbTable<ItemCaptureData>
 		builder.Append(TableName).Append(".equipmentPartsId").Append(", ");
 		builder.Append(TableName).Append(".enchantIds").Append(", ");
 		builder.Append(TableName).Append(".enchantLevels").Append(", ");
+		builder.Append(TableName).Append(".lockFlg").Append(", ");
 		builder.Append(itemMasterName).Append(".rank").Append(", ");
 		builder.Append(itemMasterName).Append(".itemKindFlg");
 		builder.Append(" FROM ");
