@@ -22,7 +22,15 @@ namespace MyLib {
 		/// <param name="fileName">ファイル名</param>
 		/// <param name="listener">リスナー</param>
 		public static IEnumerator ReadAsciiData(string fileName, StreamingAssetsDataManagerListener listener) {
-			string data = File.ReadAllText(GetStreamingAssetsFilePath(fileName));
+			string path = GetStreamingAssetsFilePath(fileName);
+			string data;
+			if (path.Contains("://")) {
+				WWW www = new WWW(path);
+				yield return www;
+				data = www.text;
+			} else {
+				data = File.ReadAllText(path);
+			}
 			listener.OnReadAsciiData(data);
 			yield break;
 		}
