@@ -428,7 +428,7 @@ public abstract class TwinTableViewController<T> : ViewController, IBeginDragHan
 			return;
 		}
 		// クリックが予約されていたら、clickを実行
-		if(mClickReservedEvent != null) {
+		if(mIsClickReserved && mClickReservedEvent != null) {
 			mClickReservedEvent.Invoke();
 		}
 	}
