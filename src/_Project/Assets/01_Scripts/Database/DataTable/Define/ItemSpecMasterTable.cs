@@ -78,7 +78,7 @@ public class ItemSpecMasterTable : AbstractDbTable<ItemSpecMasterData>
 		}
 		
 		StringBuilder query = new StringBuilder();
-		ItemSpecMasterData find = SelectFromPrimaryKey(data.id);
+		ItemSpecMasterData find = SelectFromItemIdAndItemLevel(data.id, data.level);
 		if(find == null)
 		{
 			query.Append("INSERT INTO ");
@@ -321,6 +321,10 @@ public class ItemSpecMasterTable : AbstractDbTable<ItemSpecMasterData>
 			query.Append(COL_ID);
 			query.Append("=");
 			query.Append(data.id);
+			query.Append(" AND ");
+			query.Append(COL_LEVEL);
+			query.Append("=");
+			query.Append(data.level);
 			query.Append(";");
 		}
 		mDb.ExecuteNonQuery(query.ToString());
