@@ -60,8 +60,14 @@ public class EnemyStatusPanelController : AbstractOptionStatusPanelController
 		Button[] buttons = new Button[] { mSkillOneButton, mSkillTwoButton, mSkillThreeButton };
 		List<int> skillIds = StatusUtil.ParseIdsTextToInt(enemyMasterData.activeSkillIds);
 		List<int> skillLevels = StatusUtil.ParseIdsTextToInt(enemyMasterData.activeSkillLevels);
-		for (int i = 0; i < skillIds.Count; i++)
+		for (int i = 0; i < buttons.Length; i++)
 		{
+			if (i >= skillIds.Count)
+			{
+				buttons[i].transform.FindChild("Text").gameObject.GetComponent<Text>().text = string.Empty;
+				buttons[i].onClick.RemoveAllListeners();
+				continue;
+			}
 			int skillId = skillIds[i];
 			int skillLevel = skillLevels[i];
 			
