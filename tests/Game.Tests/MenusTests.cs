@@ -17,7 +17,7 @@ public class MenusTests
 {
 	// ---------------------------------------------------------------- jobs
 
-	// B31: every member listed with the NEW mark; the detail's pages; the cursors move between members and wrap.
+	// Every member listed with the NEW mark; the detail's pages; the cursors move between members and wrap.
 	[Fact]
 	public void StatusListAndDetailPagesAndCursors()
 	{
@@ -68,7 +68,7 @@ public class MenusTests
 		Assert.Contains(party[1].name, Runner.Screen());
 	}
 
-	// B32: refused without EXP (with the need), one or several levels for their EXP, refused at the cap.
+	// Refused without EXP (with the need), one or several levels for their EXP, refused at the cap.
 	[Fact]
 	public void LevelUpSpendsExpAndStopsAtTheCap()
 	{
@@ -113,7 +113,7 @@ public class MenusTests
 		Assert.Equal(1000, UserData.GetHaveExp());
 	}
 
-	// B33: the three slots; the list holds learned skills and the equipped item's skill, a non-multiple skill only once.
+	// The three slots; the list holds learned skills and the equipped item's skill, a non-multiple skill only once.
 	[Fact]
 	public void SkillSetPutsLearnedAndItemSkillsIntoSlots()
 	{
@@ -142,7 +142,7 @@ public class MenusTests
 		Assert.Contains(SkillName(1), Runner.Screen());	// Attack may sit in several slots
 	}
 
-	// B34: prerequisites refused with their list, EXP spent per level, max level refused, EXP refused; the level
+	// Prerequisites refused with their list, EXP spent per level, max level refused, EXP refused; the level
 	// belongs to the job, so another member of the same job has it too.
 	[Fact]
 	public void LearnSkillChecksPrerequisitesExpAndMaxLevel()
@@ -201,7 +201,7 @@ public class MenusTests
 		Assert.Contains(SkillName(10), Runner.Screen());
 	}
 
-	// B35: the job's kinds by part, two-handed rules, take off, the item's skill reset when the item goes, the weight limit.
+	// The job's kinds by part, two-handed rules, take off, the item's skill reset when the item goes, the weight limit.
 	[Fact]
 	public void ChangeEquipmentByPart()
 	{
@@ -258,7 +258,7 @@ public class MenusTests
 		Assert.DoesNotContain(ItemName(12), Runner.Screen());
 	}
 
-	// B36: owned items with the "equipped by" mark, lock, refine with oil (certain) paying EXP and consuming 20 stones
+	// Owned items with the "equipped by" mark, lock, refine with oil (certain) paying EXP and consuming 20 stones
 	// and the oil, refusal of an item that cannot be refined.
 	[Fact]
 	public void InventoryLockAndRefine()
@@ -302,7 +302,7 @@ public class MenusTests
 		Assert.Contains(Text(TextManager.KEY.DIALOG_MESSAGE_CANT_REFINE_THIS_ITEM), Runner.Screen());
 	}
 
-	// B37: full reroll for ENCHANT_REROLL_VAL gold, points only for ENCHANT_ONLY_POINT_VAL (the dearer), only the full
+	// Full reroll for ENCHANT_REROLL_VAL gold, points only for ENCHANT_ONLY_POINT_VAL (the dearer), only the full
 	// reroll between the two prices, buttons off without gold, saved on close.
 	[Fact]
 	public void EnchantRerollForGold()
@@ -340,7 +340,7 @@ public class MenusTests
 		Assert.Equal(0, StringUtil.ParseNumsArrayStringToIntList(knife.enchantIds)[1]);
 	}
 
-	// B38: the products with the store's prices; an unpaid purchase shows the game's failure; a paid one (set by this
+	// The products with the store's prices; an unpaid purchase shows the game's failure; a paid one (set by this
 	// test) brings the gold and reports the paid balance to the server.
 	[Fact]
 	public void BuyGoldThroughTheStore()
@@ -380,7 +380,7 @@ public class MenusTests
 		}
 	}
 
-	// B39: met enemies only; the detail hides what the release level does not show and opens the skills it does.
+	// Met enemies only; the detail hides what the release level does not show and opens the skills it does.
 	[Fact]
 	public void TacticsEnemyBookShowsByReleaseLevel()
 	{
@@ -409,7 +409,7 @@ public class MenusTests
 		Assert.Contains(TableText(Db.GetSkillMasterTable().SelectFromPrimaryKey(14).descriptionId), Runner.Screen());
 	}
 
-	// B40: volume, share, review address, help pages, the language switch (texts change at once, Japanese legal rows),
+	// Volume, share, review address, help pages, the language switch (texts change at once, Japanese legal rows),
 	// the prologue replay and the user-ID rows once there is a user id.
 	[Fact]
 	public void SettingsRows()
@@ -462,7 +462,7 @@ public class MenusTests
 		Assert.Empty(Runner.Errors);
 	}
 
-	// A14: the share button captures the screen and shares the image with the app's text (and the settings' plain share above).
+	// The share button captures the screen and shares the image with the app's text (and the settings' plain share above).
 	[Fact]
 	public void ScreenshotShareButton()
 	{

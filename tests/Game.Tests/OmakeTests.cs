@@ -83,7 +83,7 @@ public class OmakeTests
 		return dir;
 	}
 
-	/// <summary>The flags the bonus scenario writes (B11), Japanese, in the main menu with the given party.</summary>
+	/// <summary>The flags the bonus scenario writes, Japanese, in the main menu with the given party.</summary>
 	static string StartWithBonusDungeon(int members, int level)
 	{
 		string dir = GameHarness.NewFolder();
@@ -132,7 +132,7 @@ public class OmakeTests
 		Runner.Tap(Runner.Controls().Find(c => c.Target == button).Number);
 	}
 
-	// B10: the first clear of dungeon 140 sets the clear flag, gives the clear mark, rolls the epilogue and shows the game-clear dialog with the fanfare.
+	// The first clear of dungeon 140 sets the clear flag, gives the clear mark, rolls the epilogue and shows the game-clear dialog with the fanfare.
 	[Fact]
 	public void GameClearRollsTheEpilogueAndShowsTheClearDialog()
 	{
@@ -162,7 +162,7 @@ public class OmakeTests
 		Assert.Empty(Runner.Errors);
 	}
 
-	// B11: after the game clear in Japanese the lady in the main menu talks, then the gatekeeper opens the bonus dungeon and the second enemy book.
+	// After the game clear in Japanese the lady in the main menu talks, then the gatekeeper opens the bonus dungeon and the second enemy book.
 	[Fact]
 	public void BonusScenarioOpensTheBonusDungeon()
 	{
@@ -199,7 +199,7 @@ public class OmakeTests
 		Assert.Empty(Runner.Errors);
 	}
 
-	// B12: the bonus dungeon from the town gate: ten floors with a boss every fifth, the turn limit, a rest, omake points for kills,
+	// The bonus dungeon from the town gate: ten floors with a boss every fifth, the turn limit, a rest, omake points for kills,
 	// and the first clear rolls bonus epilogue 1 and (with Eliza in the party) 2, then back to the town.
 	[Fact]
 	public void BonusDungeonRunClearsAndRollsTheBonusEpilogues()
@@ -248,7 +248,7 @@ public class OmakeTests
 		Assert.Empty(Runner.Errors);
 	}
 
-	// B12 rules: running out of turns is a game over; treasure EXP ×3 become omake points, every member without skill 16
+	// Bonus dungeon rules: running out of turns is a game over; treasure EXP ×3 become omake points, every member without skill 16
 	// loses its soul points and is lost, and the EXP returned is the sum of each lost member's spent EXP × the bonus's rate.
 	[Fact]
 	public void BonusDungeonGameOverLosesThePartyAndReturnsExp()
@@ -287,7 +287,7 @@ public class OmakeTests
 		Assert.False(UserData.OmakeEpilogue1Flg);
 	}
 
-	// B13: the power-up dialog from the town gate: tabs, a level bought with omake points, the bonus saved at once.
+	// The power-up dialog from the town gate: tabs, a level bought with omake points, the bonus saved at once.
 	[Fact]
 	public void PowerUpDialogSpendsPointsAndSavesTheBonus()
 	{
@@ -452,7 +452,7 @@ public class OmakeTests
 		Assert.Equal(prev + (int)Math.Ceiling(max * 0.1), int.Parse(after.Groups[1].Value));
 	}
 
-	// B41: Settings replays the prologue, the epilogue and the bonus epilogues, each coming back to Settings;
+	// Settings replays the prologue, the epilogue and the bonus epilogues, each coming back to Settings;
 	// the replays offered follow the flags; holding the speed button ends a roll sooner.
 	[Fact]
 	public void StoryReplaysFromSettings()

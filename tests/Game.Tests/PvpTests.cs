@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests;
 
-/// <summary>PvP in the game hall: upload a party, battle another player, report/share/help, reward medals (issue 14).</summary>
+/// <summary>PvP in the game hall: upload a party, battle another player, report/share/help, reward medals.</summary>
 public class PvpTests
 {
 	/// <summary>A server of its own for each test, so that a random opponent is one of the test's players.</summary>
@@ -112,7 +112,7 @@ public class PvpTests
 		return TextManager.Get(db.GetTextMasterTable().SelectFromPrimaryKey(db.GetItemMasterTable().SelectFromPrimaryKey(itemId).nameId).define);
 	}
 
-	// B26, A17: the deployed party passes the check against the pristine data base and goes up with its version;
+	// The deployed party passes the check against the pristine data base and goes up with its version;
 	// a party whose race row was altered in the player's data base is reported as surrender instead.
 	[Fact]
 	public void UploadSendsTheCheckedPartyOrReportsTheTamperedOne()
@@ -142,7 +142,7 @@ public class PvpTests
 		AssertNoErrors();
 	}
 
-	// B26: cheatCheck's reasons, each sent to the server as the surrender's reason.
+	// cheatCheck's reasons, each sent to the server as the surrender's reason.
 	[Fact]
 	public void CheatCheckReportsEachReason()
 	{
@@ -197,7 +197,7 @@ public class PvpTests
 		AssertNoErrors();
 	}
 
-	// B27, A9: a random battle: the opponent's party from its data, played without losing characters, the result sent
+	// A random battle: the opponent's party from its data, played without losing characters, the result sent
 	// and the rating change shown; the result list shows the opponent's equipment, shares, and fights again.
 	[Fact]
 	public void RandomBattleAgainstAnotherPlayer()
@@ -250,7 +250,7 @@ public class PvpTests
 		AssertNoErrors();
 	}
 
-	// B27: a battle by PvP id, from the ranking and from the history of opponents; none of them sends a result.
+	// A battle by PvP id, from the ranking and from the history of opponents; none of them sends a result.
 	[Fact]
 	public void BattleByIdFromTheRankingAndFromTheHistory()
 	{
@@ -286,7 +286,7 @@ public class PvpTests
 		AssertNoErrors();
 	}
 
-	// B28: report a player's name from the ranking, share one's PvP id, read the help.
+	// Report a player's name from the ranking, share one's PvP id, read the help.
 	[Fact]
 	public void ReportShareAndHelp()
 	{
@@ -316,7 +316,7 @@ public class PvpTests
 		AssertNoErrors();
 	}
 
-	// B29, B30: a battle earns the medals of the player's rank tier, claimed once a day through the reward dialog, then spent in the medal shop.
+	// A battle earns the medals of the player's rank tier, claimed once a day through the reward dialog, then spent in the medal shop.
 	[Fact]
 	public void RewardMedalsAreClaimedAndSpentInTheMedalShop()
 	{
@@ -358,7 +358,7 @@ public class PvpTests
 		AssertNoErrors();
 	}
 
-	// B25-B27 gates: without uploaded data the player is asked to upload first, with data of an older version to upload
+	// Gates: without uploaded data the player is asked to upload first, with data of an older version to upload
 	// again; when a newer game has uploaded, the server's answer asks this one to update the app.
 	[Fact]
 	public void PlayersWithoutCurrentDataAreAskedToUploadAndOldGamesToUpdate()
@@ -406,7 +406,7 @@ public class PvpTests
 		}
 	}
 
-	// B26, B27, A3: the party's data as uploaded is what the opponent's game reads back: the deployed members in
+	// The party's data as uploaded is what the opponent's game reads back: the deployed members in
 	// position order with their status and equipment, encrypted and compressed on the way.
 	[Fact]
 	public void PvDataRoundTripsThroughTheDataSerializer()

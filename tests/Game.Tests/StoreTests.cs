@@ -52,7 +52,7 @@ public class StoreTests
 		return d == null ? 0 : d.num;
 	}
 
-	// B21: tabs by part and kind, merchant discount, sold-out hidden, count from the dialog, item/shop count/EXP saved.
+	// Tabs by part and kind, merchant discount, sold-out hidden, count from the dialog, item/shop count/EXP saved.
 	[Fact]
 	public void BuyItemsWithExp()
 	{
@@ -110,7 +110,7 @@ public class StoreTests
 		Assert.Empty(Runner.Errors);
 	}
 
-	// B21 の拒否: EXP が足りない、所持上限 (99)。
+	// 購入の拒否: EXP が足りない、所持上限 (99)。
 	[Fact]
 	public void BuyRefusesWithoutExpOrOverTheItemCap()
 	{
@@ -134,7 +134,7 @@ public class StoreTests
 		Assert.Equal(100000, UserData.GetHaveExp());
 	}
 
-	// B22: single sale with its count, the lock toggle and locked items refused, multiple choice with its summary.
+	// Single sale with its count, the lock toggle and locked items refused, multiple choice with its summary.
 	[Fact]
 	public void SellItemsForExp()
 	{
@@ -194,7 +194,7 @@ public class StoreTests
 		Assert.Empty(Runner.Errors);
 	}
 
-	// B23: rare items for gold; not enough gold offers the shop.
+	// Rare items for gold; not enough gold offers the shop.
 	[Fact]
 	public void ExchangeRareItemsForGold()
 	{
@@ -225,7 +225,7 @@ public class StoreTests
 		Assert.Empty(Runner.Errors);
 	}
 
-	// B24: normal for EXP, rare for lottery cards or gold, rare ×10 with its discount; the result dialog.
+	// Normal for EXP, rare for lottery cards or gold, rare ×10 with its discount; the result dialog.
 	[Fact]
 	public void ItemGacha()
 	{
@@ -280,7 +280,7 @@ public class StoreTests
 		Assert.Empty(Runner.Errors);
 	}
 
-	// B30: the game hall's medal shop, tabs by the kinds its items have, priced and paid in medals.
+	// The game hall's medal shop, tabs by the kinds its items have, priced and paid in medals.
 	[Fact]
 	public void MedalShopSellsForMedals()
 	{

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests;
 
-/// <summary>The town: main menu, talks, light temple, Adas pub, app exit (issue 7).</summary>
+/// <summary>The town: main menu, talks, light temple, Adas pub, app exit.</summary>
 public class TownTests
 {
 	/// <summary>A player past the opening, in the town's main menu.</summary>
@@ -73,7 +73,7 @@ public class TownTests
 		Assert.True(Runner.Errors.Count == 0, string.Join("\n", Runner.Errors));
 	}
 
-	// B2: the main menu's five places, the footer's five menus, and the way back to town.
+	// The main menu's five places, the footer's five menus, and the way back to town.
 	[Fact]
 	public void MainMenuLeadsToEachPlaceAndFooterMenu()
 	{
@@ -128,7 +128,7 @@ public class TownTests
 		TapTop("Back");
 	}
 
-	// B3: each keeper's topics, the pub's review request after the mine, and Eliza's topic while her pendant is owned.
+	// Each keeper's topics, the pub's review request after the mine, and Eliza's topic while her pendant is owned.
 	[Fact]
 	public void TalkToEachKeeper()
 	{
@@ -173,7 +173,7 @@ public class TownTests
 		AssertNoErrors();
 	}
 
-	// B14: a member under level 50 is refused; at 50 the member is offered, the party closes ranks and gold comes back.
+	// A member under level 50 is refused; at 50 the member is offered, the party closes ranks and gold comes back.
 	[Fact]
 	public void TempleSacrificeTakesMemberOfLevelFiftyForGold()
 	{
@@ -203,7 +203,7 @@ public class TownTests
 		AssertNoErrors();
 	}
 
-	// B15: one try on a dead member with one soul left: revived, or the soul lost and the member with it.
+	// One try on a dead member with one soul left: revived, or the soul lost and the member with it.
 	[Fact]
 	public void TempleResurrectionRevivesOrCostsSoul()
 	{
@@ -247,7 +247,7 @@ public class TownTests
 		return StatusUtil.GetDefaultStatus(data, null);
 	}
 
-	// B17: name (random default, letters and digits only), sex, race, job, the three pages and the preview, then a new member.
+	// Name (random default, letters and digits only), sex, race, job, the three pages and the preview, then a new member.
 	[Fact]
 	public void PubMakesCharacter()
 	{
@@ -317,7 +317,7 @@ public class TownTests
 		return SceneChild<MenuAdasPubTacticsController>("PositionButton" + slot).transform.Find("Icon").gameObject.activeSelf;
 	}
 
-	// B18: members put on positions (member first or position first), refused over MAX_TACTICS, saved on Decide.
+	// Members put on positions (member first or position first), refused over MAX_TACTICS, saved on Decide.
 	[Fact]
 	public void PubFormsParty()
 	{
@@ -358,7 +358,7 @@ public class TownTests
 		AssertNoErrors();
 	}
 
-	// B19: a member leaves, the EXP spent on the member partly comes back, the party closes ranks.
+	// A member leaves, the EXP spent on the member partly comes back, the party closes ranks.
 	[Fact]
 	public void PubFarewellReturnsExp()
 	{
@@ -384,7 +384,7 @@ public class TownTests
 		AssertNoErrors();
 	}
 
-	// B20: more party slots for gold; without gold the shop is offered.
+	// More party slots for gold; without gold the shop is offered.
 	[Fact]
 	public void PubExtendsPartyFrameForGold()
 	{
@@ -416,7 +416,7 @@ public class TownTests
 		AssertNoErrors();
 	}
 
-	// A15: the exit button of the main menu's footer: the house ad (its banner opens the ad's page), then the app quits.
+	// The exit button of the main menu's footer: the house ad (its banner opens the ad's page), then the app quits.
 	[Fact]
 	public void MainMenuExitShowsAdThenQuits()
 	{

@@ -3,7 +3,7 @@ namespace UnityEngine.UI
 {
 	public class Text : MaskableGraphic
 	{
-		// Unity API ではない: 中国語のときにフォントを Arial にする改造版 Text の印 (GAPS §4)
+		// Unity API ではない: 中国語のときにフォントを Arial にする改造版 Text の印
 		public static bool sIsArial;
 
 		string mText = "";
