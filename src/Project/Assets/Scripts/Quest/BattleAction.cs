@@ -46,16 +46,16 @@ public class BattleAction
 			if (battleEffectMasterData != null)
 			{
 				mEffectDatas.Add(battleEffectMasterData);
-				int num;
+				int bonusRate;
 				if (battleEffectMasterData.addStateId == 8)
 				{
-					num = escapeRate;
+					bonusRate = escapeRate;
 				}
 				else
 				{
-					num = addEffectInvokeRate;
+					bonusRate = addEffectInvokeRate;
 				}
-				mEffectInvokeRates[i] += num;
+				mEffectInvokeRates[i] += bonusRate;
 			}
 		}
 		mDamageMasterData = instance.GetBattleDamageMasterTable().SelectFromPrimaryKey(skill.damageId);
@@ -147,8 +147,8 @@ public class BattleAction
 
 	public void CopyAndResetAllEffect(ref List<BattleEffectMasterData> effectDatas, ref List<int> effectInvokeRates)
 	{
-		effectDatas.AddRange((IEnumerable<BattleEffectMasterData>)mEffectDatas);
-		effectInvokeRates.AddRange((IEnumerable<int>)mEffectInvokeRates);
+		effectDatas.AddRange(mEffectDatas);
+		effectInvokeRates.AddRange(mEffectInvokeRates);
 		ResetAllEffect();
 	}
 
@@ -160,8 +160,8 @@ public class BattleAction
 
 	public void SetAllEffect(List<BattleEffectMasterData> effectDatas, List<int> effectInvokeRates)
 	{
-		mEffectDatas.AddRange((IEnumerable<BattleEffectMasterData>)effectDatas);
-		mEffectInvokeRates.AddRange((IEnumerable<int>)effectInvokeRates);
+		mEffectDatas.AddRange(effectDatas);
+		mEffectInvokeRates.AddRange(effectInvokeRates);
 	}
 
 	public bool IsCounter()

@@ -88,22 +88,22 @@ public class Referee : IAnimationSpeed
 
 	public void SetAnimationSpeed(ANIMATION_SPEED speed)
 	{
-		float num;
+		float waitTime;
 		switch (speed)
 		{
 		case ANIMATION_SPEED.NORMAL:
-			num = 0.5f;
+			waitTime = 0.5f;
 			break;
 		case ANIMATION_SPEED.SPEEDY:
-			num = 0.25f;
+			waitTime = 0.25f;
 			break;
 		case ANIMATION_SPEED.IMMEDIATELY:
-			num = 0.125f;
+			waitTime = 0.125f;
 			break;
 		default:
 			return;
 		}
-		mWaitTime = num;
+		mWaitTime = waitTime;
 	}
 
 	public void StartTurn(MonoBehaviour mono)
@@ -148,16 +148,14 @@ public class Referee : IAnimationSpeed
 					bool isCorsorLast = true;
 					while (true)
 					{
-						int teamCorsorIndex = mTeamCorsorIndex;
-						mTeamCorsorIndex = teamCorsorIndex + 1;
-						int num = teamCorsorIndex;
+						int teamCorsorIndex = mTeamCorsorIndex++;
 						bool isBreak = false;
 						if (mTeamCorsorIndex >= from.Length)
 						{
 							mTeamCorsorIndex = 0;
 							isBreak = true;
 						}
-						if (Action(from[num], to[num], mActionTurn, mActionTiming))
+						if (Action(from[teamCorsorIndex], to[teamCorsorIndex], mActionTurn, mActionTiming))
 						{
 							isCorsorLast = false;
 							yield return new WaitForSeconds(mWaitTime);
@@ -227,40 +225,40 @@ public class Referee : IAnimationSpeed
 				damageData.specialTargetCoefOne = 0;
 				damageData.specialTargetCoefTwo = 0;
 				damageData.specialTargetCoefThree = 0;
-				int num = MyRandom.Get(6);
-				if (num == 0)
+				int failedMagicPattern = MyRandom.Get(6);
+				if (failedMagicPattern == 0)
 				{
 					battleAction.SetTargetId(1);
 					damageData.damageRate = 100;
 					damageData.fixDamage = 0;
 				}
-				else if (num == 1)
+				else if (failedMagicPattern == 1)
 				{
 					battleAction.SetTargetId(7);
 					damageData.damageRate = 45;
 					damageData.fixDamage = 0;
 				}
-				else if (num == 2)
+				else if (failedMagicPattern == 2)
 				{
 					battleAction.SetTargetId(204);
 					damageData.kindId = 3;
 					damageData.damageRate = 15;
 					damageData.fixDamage = 0;
 				}
-				else if (num == 3)
+				else if (failedMagicPattern == 3)
 				{
 					battleAction.SetTargetId(201);
 					damageData.kindId = 3;
 					damageData.damageRate = 0;
 					damageData.fixDamage = 9999;
 				}
-				else if (num == 4)
+				else if (failedMagicPattern == 4)
 				{
 					battleAction.SetTargetId(999);
 					damageData.damageRate = 25;
 					damageData.fixDamage = 0;
 				}
-				else if (num == 5)
+				else if (failedMagicPattern == 5)
 				{
 					battleAction.SetTargetId(201);
 					damageData.damageRate = 90;
@@ -285,8 +283,8 @@ public class Referee : IAnimationSpeed
 				case 102:
 				{
 					int battleJoinMemberNum = from.GetBattleJoinMemberNum();
-					int num2 = MyRandom.Get(battleJoinMemberNum + to.GetBattleJoinMemberNum());
-					if (num2 < battleJoinMemberNum)
+					int randomIndex = MyRandom.Get(battleJoinMemberNum + to.GetBattleJoinMemberNum());
+					if (randomIndex < battleJoinMemberNum)
 					{
 						from.RecvAction(battleAction);
 					}

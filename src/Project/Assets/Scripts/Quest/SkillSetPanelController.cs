@@ -45,92 +45,92 @@ public class SkillSetPanelController : AbstractSkillSetForBattleController
 
 	protected override void OnUpdateItemList(int tabIndex)
 	{
-		MyDatabase instance = MyDatabase.Instance;
+		MyDatabase db = MyDatabase.Instance;
 		PartyCaptureData data = mMemberData;
 		List<int> skillIdList = mSkillsInfo.mSkillIdList;
-		int num = 0;
-		List<int> list = new List<int>();
+		int thisUseSkillId = 0;
+		List<int> otherUseSkillIds = new List<int>();
 		for (int i = 0; i < skillIdList.Count; i++)
 		{
-			int item = skillIdList[i];
+			int skillId = skillIdList[i];
 			if (i == tabIndex)
 			{
-				num = item;
+				thisUseSkillId = skillId;
 			}
 			else
 			{
-				list.Add(item);
+				otherUseSkillIds.Add(skillId);
 			}
 		}
-		List<SkillMasterDataWithLevel> list2 = new List<SkillMasterDataWithLevel>();
-		list2.AddRange((IEnumerable<SkillMasterDataWithLevel>)instance.GetSkillLearnableRaceMasterTable().SelectAllActiveSkillFromRaceId(data.raceId));
-		list2.AddRange((IEnumerable<SkillMasterDataWithLevel>)instance.GetSkillLearnableJobMasterTable().SelectAllActiveSkillFromJobId(data.jobId));
-		TextMasterTable textMasterTable = instance.GetTextMasterTable();
-		SkillMasterTable skillMasterTable = instance.GetSkillMasterTable();
-		foreach (SkillMasterDataWithLevel item2 in list2)
+		List<SkillMasterDataWithLevel> dataList = new List<SkillMasterDataWithLevel>();
+		dataList.AddRange(db.GetSkillLearnableRaceMasterTable().SelectAllActiveSkillFromRaceId(data.raceId));
+		dataList.AddRange(db.GetSkillLearnableJobMasterTable().SelectAllActiveSkillFromJobId(data.jobId));
+		TextMasterTable textMasterTable = db.GetTextMasterTable();
+		SkillMasterTable skillMasterTable = db.GetSkillMasterTable();
+		foreach (SkillMasterDataWithLevel skill in dataList)
 		{
-			if (item2 == null || item2.level <= 0)
+			if (skill == null || skill.level <= 0)
 			{
 				continue;
 			}
-			if (item2.id == num)
+			if (skill.id == thisUseSkillId)
 			{
-				AddTopItemData(item2.id, TextManager.Get(textMasterTable.SelectFromPrimaryKey(item2.nameId).define), item2.level, TextManager.Get(TextManager.KEY.LABEL_NOW_USED));
-				SetSkillSpec(item2.id, item2.level);
+				AddTopItemData(skill.id, TextManager.Get(textMasterTable.SelectFromPrimaryKey(skill.nameId).define), skill.level, TextManager.Get(TextManager.KEY.LABEL_NOW_USED));
+				SetSkillSpec(skill.id, skill.level);
 				continue;
 			}
-			bool flag = true;
-			foreach (int item3 in list)
+			bool isUnused = true;
+			foreach (int otherUseSkillId in otherUseSkillIds)
 			{
-				if (item2.id == item3 && !item2.multipleFlg)
+				if (skill.id == otherUseSkillId && !skill.multipleFlg)
 				{
-					flag = false;
+					isUnused = false;
 					break;
 				}
 			}
-			if (flag)
+			if (isUnused)
 			{
-				AddItemData(item2.id, TextManager.Get(textMasterTable.SelectFromPrimaryKey(item2.nameId).define), item2.level, string.Empty);
+				AddItemData(skill.id, TextManager.Get(textMasterTable.SelectFromPrimaryKey(skill.nameId).define), skill.level, string.Empty);
 			}
 		}
-		AddEquipItemsActiveSkill(num, list);
+		AddEquipItemsActiveSkill(thisUseSkillId, otherUseSkillIds);
 	}
 
 	private void AddEquipItemsActiveSkill(int thisUseSkillId, List<int> otherUseSkillIds)
 	{
-		MyDatabase instance = MyDatabase.Instance;
-		Dictionary<int, int> dictionary = new Dictionary<int, int>();
-		List<ItemCaptureDataWithSpec> list = instance.GetItemCaptureTable().SelectFromEquipmentIdWithSpec(mMemberData.id);
-		foreach (ItemCaptureDataWithSpec item in list)
+		MyDatabase db = MyDatabase.Instance;
+		Dictionary<int, int> skillIdLvDic = new Dictionary<int, int>();
+		List<ItemCaptureDataWithSpec> dataList = db.GetItemCaptureTable().SelectFromEquipmentIdWithSpec(mMemberData.id);
+		foreach (ItemCaptureDataWithSpec data in dataList)
 		{
-			string[] array = item.activeSkillIds.Split(Define.CHAR_PERIOD);
-			string[] array2 = item.activeSkillLevels.Split(Define.CHAR_PERIOD);
-			for (int i = 0; i < array.Length; i++)
+			string[] skillIdArray = data.activeSkillIds.Split(Define.CHAR_PERIOD);
+			string[] skillLvArray = data.activeSkillLevels.Split(Define.CHAR_PERIOD);
+			for (int i = 0; i < skillIdArray.Length; i++)
 			{
-				int num = int.Parse(array[i]);
-				if (num <= DbDefine.DB_INVALID_PRIMARY_ID)
+				int skillId = int.Parse(skillIdArray[i]);
+				if (skillId <= DbDefine.DB_INVALID_PRIMARY_ID)
 				{
 					continue;
 				}
-				int num2 = int.Parse(array2[i]);
-				if (dictionary.ContainsKey(num))
+				int skillLv = int.Parse(skillLvArray[i]);
+				if (skillIdLvDic.ContainsKey(skillId))
 				{
-					if (dictionary[num] < num2)
+					if (skillIdLvDic[skillId] < skillLv)
 					{
-						dictionary[num] = num2;
+						skillIdLvDic[skillId] = skillLv;
 					}
 				}
 				else
 				{
-					dictionary.Add(num, num2);
+					skillIdLvDic.Add(skillId, skillLv);
 				}
 			}
 		}
-		TextMasterTable textMasterTable = instance.GetTextMasterTable();
-		SkillMasterTable skillMasterTable = instance.GetSkillMasterTable();
-		foreach (int key in dictionary.Keys)
+		TextMasterTable textMasterTable = db.GetTextMasterTable();
+		SkillMasterTable skillMasterTable = db.GetSkillMasterTable();
+		foreach (int key in skillIdLvDic.Keys)
 		{
-			int num3 = dictionary[key];
+			int level = skillIdLvDic[key];
 			SkillMasterData skillMasterData = skillMasterTable.SelectFromPrimaryKey(key);
 			if (skillMasterData == null)
 			{
@@ -142,22 +142,22 @@ public class SkillSetPanelController : AbstractSkillSetForBattleController
 			stringBuilder.Append(Define.SQUARE_BRACKET_CLOSE);
 			if (skillMasterData.id == thisUseSkillId)
 			{
-				AddTopItemData(skillMasterData.id, stringBuilder.ToString(), num3, TextManager.Get(TextManager.KEY.LABEL_NOW_USED));
-				SetSkillSpec(skillMasterData.id, num3);
+				AddTopItemData(skillMasterData.id, stringBuilder.ToString(), level, TextManager.Get(TextManager.KEY.LABEL_NOW_USED));
+				SetSkillSpec(skillMasterData.id, level);
 				continue;
 			}
-			bool flag = true;
+			bool isUnused = true;
 			foreach (int otherUseSkillId in otherUseSkillIds)
 			{
 				if (skillMasterData.id == otherUseSkillId && !skillMasterData.multipleFlg)
 				{
-					flag = false;
+					isUnused = false;
 					break;
 				}
 			}
-			if (flag)
+			if (isUnused)
 			{
-				AddItemData(skillMasterData.id, stringBuilder.ToString(), num3, string.Empty);
+				AddItemData(skillMasterData.id, stringBuilder.ToString(), level, string.Empty);
 			}
 		}
 	}

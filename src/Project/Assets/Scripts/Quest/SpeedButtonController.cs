@@ -31,7 +31,7 @@ public class SpeedButtonController : MonoBehaviour, IAnimationSpeed
 
 	public void SetAnimationSpeed(ANIMATION_SPEED speed)
 	{
-		if ((Object)mButtonImage == (Object)null || mListener == null)
+		if (mButtonImage == null || mListener == null)
 		{
 			mIsExistReservedSpeed = true;
 			mReservedSpeed = speed;
