@@ -807,7 +807,7 @@ public class MenuGameHallUserBattleController : AbstractReturnButtonController, 
 	private void BattleStart(string pvId)
 	{
 		PvBattleController.sIsSendResult = string.IsNullOrEmpty(pvId);
-		string url = string.Format(Define.SERVER_URL_GET_PVDATA_FORMAT, UserData.UserId, PvDataStruct.VERSION, pvId);
+		string url = string.Format(Define.SERVER_URL_GET_PVDATA_FORMAT, UserData.UserId, PvDataStruct.VERSION, Uri.EscapeDataString(pvId));
 		HttpManager.GetBinaryData(this, url, new GetPvDataHelper(this));
 
 		ShowNoButtonDialog();
