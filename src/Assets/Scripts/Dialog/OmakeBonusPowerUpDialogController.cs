@@ -525,16 +525,6 @@ public class OmakeBonusPowerUpDialogController : AlertDialogController
 	/// </summary>
 	private void OnFinishLevelUp()
 	{
-		if(mIsUp)
-		{
-			MyDatabase database = MyDatabase.Instance;
-			OmakeDungeonBonusCaptureTable table = database.GetOmakeDungeonBonusCaptureTable();
-			
-			OmakeDungeonBonusCaptureData data = table.SelectFromPrimaryKey(1);
-			TmpToData(data);
-			table.Update(data);
-		}
-		
 		mListener.OnFinishLevelUp(mIsUp);
 	}
 	
