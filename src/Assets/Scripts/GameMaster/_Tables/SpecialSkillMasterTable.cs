@@ -82,12 +82,6 @@ public class SpecialSkillMasterTable : AbstractDbTable<SpecialSkillMasterData>
 		return data;
 	}
 
-	private static bool ContainsSkillId( string ids, int skillId )
-	{
-		if( ids == null ) return false;
-		return System.Text.RegularExpressions.Regex.IsMatch( ids, "(^|[^0-9])" + skillId + "([^0-9]|$)" );
-	}
-
 	/// <summary>
 	/// パッシブスキルIDが所属している種族のデータ取得
 	/// </summary>
@@ -114,21 +108,21 @@ public class SpecialSkillMasterTable : AbstractDbTable<SpecialSkillMasterData>
 		builder.Append(" LIKE ");
 		builder.Append("'");
 		builder.Append(skillId);
-		builder.Append("%'");
+		builder.Append(".%'");
 		builder.Append(" OR ");
 		
 		builder.Append(COL_PASSIVESKILIDS);
 		builder.Append(" LIKE ");
-		builder.Append("'%");
+		builder.Append("'%.");
 		builder.Append(skillId);
 		builder.Append("'");
 		builder.Append(" OR ");
 		
 		builder.Append(COL_PASSIVESKILIDS);
 		builder.Append(" LIKE ");
-		builder.Append("'%");
+		builder.Append("'%.");
 		builder.Append(skillId);
-		builder.Append("%'");
+		builder.Append(".%'");
 		builder.Append(";");
 
 		// SQL実行
@@ -137,11 +131,7 @@ public class SpecialSkillMasterTable : AbstractDbTable<SpecialSkillMasterData>
 		// DataRow -> データ構造に置き換える
 		foreach(DataRow row in dt.Rows)
 		{
-			SpecialSkillMasterData data = PutData(row);
-			if( ContainsSkillId( data.passiveSkilIds, skillId ) )
-			{
-				list.Add( data );
-			}
+			list.Add( PutData(row) );
 		}
 		
 		return list;
