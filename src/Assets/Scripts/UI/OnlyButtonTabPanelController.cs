@@ -58,12 +58,9 @@ public class OnlyButtonTabPanelController : MonoBehaviour
 	/// </summary>
 	public void SetTabButtons(string[] labels, OnlyButtonTabPanelEventListener listener)
 	{
-		foreach(Button oldButton in mTabButtonList)
+		foreach(Button button in mTabButtonList)
 		{
-			if(oldButton != null)
-			{
-				Object.Destroy(oldButton.gameObject);
-			}
+			Destroy(button.gameObject);
 		}
 		mTabButtonList.Clear();
 		mTabButtonPositionXs.Clear();
