@@ -39,8 +39,8 @@ public class InputTextDialogBuilder
         _controller.SetTitle(mTitle);
         _controller.SetMessage(mMessage);
         _controller.SetContentType(mContentType);
-        _controller.SetDefaultInputText(mDefaultText);
         _controller.SetProhibitedInputText(mProhibitedInputText);
+        _controller.SetDefaultInputText(mDefaultText);
         _controller.SetSingleButton(mIsSingle);
         _controller.SetPositiveButton(mPositiveButtonText, mPositiveButtonSound, mPositiveButtonClickEvent);
         _controller.SetNegativeButton(mNegativeButtonText, mNegativeButtonSound, mNegativeButtonClickEvent);
