@@ -256,14 +256,15 @@ public class StoreTests
 		Assert.Contains("Not enough SC. Go to the shop?", Runner.Screen());
 		GameHarness.Tap("Cancel");
 
-		// 抽選券 10 枚で引ける (SC は減らない)
+		// 抽選券 10 枚で引ける (SC は減らない)。ノーマルのパックで 1 枚持っていることもある
+		int cards = Db.GetItemCaptureTable().GetCaptureItemNum(Define.DB_SPECIAL_ITEM_ID_LOTTERY_CARD);
 		Db.GetItemCaptureTable().AddCaptureData(Define.DB_SPECIAL_ITEM_ID_LOTTERY_CARD, 1, 10, Define.DB_OTHER_ITEM_KIND_FLG, "", "");
 		GameHarness.Tap("Rare Gacha");
 		Assert.Contains("SC needed: None (Lottery Card)", Runner.Screen());
 		GameHarness.Tap("OK");
 		Assert.Contains("Gacha Result", Runner.Screen());
 		GameHarness.Tap("Close");
-		Assert.InRange(Db.GetItemCaptureTable().GetCaptureItemNum(Define.DB_SPECIAL_ITEM_ID_LOTTERY_CARD), 0, 1);	// パックなら 1 枚
+		Assert.InRange(Db.GetItemCaptureTable().GetCaptureItemNum(Define.DB_SPECIAL_ITEM_ID_LOTTERY_CARD), cards, cards + 1);	// パックなら 1 枚
 		Assert.Equal(0, UserData.GetHaveGold());
 
 		// 10 連: 1 回ずつ 100 SC、最後に割引分を戻す
